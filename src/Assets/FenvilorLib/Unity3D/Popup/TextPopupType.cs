@@ -1,0 +1,8 @@
+namespace Assets.FenvilorLib.Unity3D.Popup
+{
+    public enum TextPopupType
+    {
+        FullScreenPopup,
+        CenteredPopup,
+    }
+}

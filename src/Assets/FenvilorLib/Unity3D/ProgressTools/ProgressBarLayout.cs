@@ -1,0 +1,8 @@
+namespace Assets.FenvilorLib.Unity3D.ProgressTools
+{
+    public enum ProgressBarLayout
+    {
+        TopOfScreen,
+        BottomOfScreen,
+    }
+}
