@@ -279,7 +279,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            return (field.IsPublic && !field.IsNotSerialized) || field.IsDefined(typeof(SerializeField), true);
+            return (field.IsPublic && (field.Attributes & FieldAttributes.NotSerialized) == 0) || field.IsDefined(typeof(SerializeField), true);
         }
 
         private static object Remap(object value, Dictionary<Object, Object> map)

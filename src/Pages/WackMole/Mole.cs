@@ -8,6 +8,7 @@ using Assets.FenvilorLib.Unity3D.Animations;
 using Assets.FenvilorLib.Unity3D.Timer;
 using UnityEngine;
 using Random = System.Random;
+using Application = Assets.Scripts.Application;
 
 public class Mole : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using Assets.FenvilorLib.Unity3D;
 using Assets.FenvilorLib.Unity3D.Input;
 using Assets.FenvilorLib.Unity3D.StandardClassesExtended;
 using Assets.Scripts.Pages.Bowling;
-using Assets.Scripts.Rewards;
 using UnityEngine;
 
 namespace Assets.Scripts.Pages

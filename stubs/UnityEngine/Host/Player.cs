@@ -155,7 +155,7 @@ namespace UnityEngine.Host
             return log;
         }
 
-        internal static void Record(string line)
+        public static void Record(string line)
         {
             Records.Add(line);
         }

@@ -178,7 +178,7 @@ namespace Assets.Scripts.Pages
                 UpdateAnswerImage();
                 AnimateUpdateProgressBar(() =>
                 {
-                    Curtan.OpenAnimation();
+                    Curtan.OpenAnimation(null);
                     Hands.UpHandsAnimation();
                     Application.AppMediaPlayer.DeferredSoundPlay("words/" + CurrentWord, 3500, false,
                         () =>

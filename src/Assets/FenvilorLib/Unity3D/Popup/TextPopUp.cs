@@ -180,7 +180,7 @@ namespace Assets.FenvilorLib.Unity3D.Popup
 				var doubleAnimation = new DoubleAnimation
 				{
 					Duration = TimeSpan.FromSeconds(1),
-					EasingFunction = new EasingFunction.BounceEase{ EasingMode = EasingFunction.EasingMode.EaseOut },
+					EasingFunction = new Animations.EasingFunction.BounceEase{ EasingMode = Animations.EasingFunction.EasingMode.EaseOut },
 					From = Screen.height,
 				};
 

@@ -122,7 +122,7 @@ namespace Assets.Scripts.Pages
 
                 if (downDucksCount == 1) //last correct
                 {
-                    WaterGun.FireAnimation(() => DuckSet.AddDucks(GenerateLetters()));
+                    WaterGun.FireAnimation(() => DuckSet.AddDucks(GenerateLetters(), null));
                 }
                 else
                 {
@@ -205,7 +205,7 @@ namespace Assets.Scripts.Pages
             MakeNavigationButtonsGray();
             RewardsDataManager.Instance.TryWinDecoration(GetType());
 
-            DuckSet.Ducks.Where(d => !d.IsDown).ToList().ForEach(d => d.FallAnimation());
+            DuckSet.Ducks.Where(d => !d.IsDown).ToList().ForEach(d => d.FallAnimation(null));
             DuckSet.GoAwayDucks(() =>
             {
                 GameDisplay.ShowBlinkingAnimation();
@@ -231,7 +231,7 @@ namespace Assets.Scripts.Pages
             _restartTimer.Interval = TimeSpan.FromSeconds(3);
             _restartTimer.Tick += (sender, args) =>
             {
-                DuckSet.AddDucks(GenerateLetters());
+                DuckSet.AddDucks(GenerateLetters(), null);
                 _mistakesCount = 0;
                 GameDisplay.Reset(0);
             };

@@ -11,14 +11,11 @@ namespace Assets.Scripts.Pages
     using Assets.FenvilorLib.Unity3D.Input;
     using Assets.FenvilorLib.Unity3D.Layout;
     using Assets.FenvilorLib.Unity3D.NativePlugins;
-    using Assets.FenvilorLib.Unity3D.NavigationService;
-    using Assets.FenvilorLib.Unity3D.Soomla;
     using Assets.FenvilorLib.Unity3D.Timer;
-    using Assets.Scripts.Navigation;
     using Assets.Scripts.Pages.BuildBlocks;
     using Assets.Scripts.Pages.MakeWords;
-    using Holoville.HOTween;
     using UnityEngine;
+    using Application = Assets.Scripts.Application;
 
     public class BuildLetterBlocksPage : RewardablePageBase
     {
@@ -172,7 +169,7 @@ namespace Assets.Scripts.Pages
                     DragStickerHandHint.Stopped = () =>
                     {
                         if (jabberAnswer != ActivAnswer && jabberAnswer != null)
-                            jabberAnswer.MoveToStartAnimation(recalculatePosition: false);
+                            jabberAnswer.MoveToStartAnimation(needRotate: false);
                     };
 
                     return TimeSpan.FromSeconds(2);
@@ -355,7 +352,7 @@ namespace Assets.Scripts.Pages
             if (this._isFirstRan)
             {
                 this._isFirstRan = false;
-                this.Cube3D.AnimateToNearestAngle();
+                this.Cube3D.AnimateToNearestAngle(null);
             }
 
             if (this.Cube3D.AnimationRan)
@@ -468,7 +465,7 @@ namespace Assets.Scripts.Pages
             }
             else
             {
-                ActivAnswer.MoveToStartAnimation(recalculatePosition: false);
+                ActivAnswer.MoveToStartAnimation(needRotate: false);
 
                 if(this.Cube3D.GetVisibleFace().IsEmpty)
                 {
@@ -491,7 +488,7 @@ namespace Assets.Scripts.Pages
             {
                 if (ActivAnswer.Letter != CurrentLetter)
                 {
-                    ActivAnswer.MoveToStartAnimation(recalculatePosition: true);
+                    ActivAnswer.MoveToStartAnimation(needRotate: true);
                     PlayRepeatDragStickerHandHint(TimeSpan.FromSeconds(10));
                     StopRepeatCubeHandHint();
                 }
@@ -502,7 +499,7 @@ namespace Assets.Scripts.Pages
             }
             else
             {
-                ActivAnswer.MoveToStartAnimation(recalculatePosition: true);
+                ActivAnswer.MoveToStartAnimation(needRotate: true);
 
                 _voiceHintToTurnSoundName = "BuildLetterBlocks/empty_side_hint";
                 Application.AppMediaPlayer.PlaySound(_voiceHintToTurnSoundName);
@@ -784,7 +781,7 @@ namespace Assets.Scripts.Pages
             this._isFirstRan = true;
             InitRepeatNextButtonHintHand();
 
-            LampsManager.OnLamps(on: false);
+            LampsManager.OnLamps(false, null);
 
             Application.AppMediaPlayer.BackgroundMusicTurnVolumeOff();
             Application.AppMediaPlayer.PlayParkAmbience();
