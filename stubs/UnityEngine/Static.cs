@@ -179,7 +179,7 @@ namespace UnityEngine
         private static Object Load(string path, Type type)
         {
             Object asset;
-            if (Loaded.TryGetValue(path, out asset) && !IsMissing(asset))
+            if (Loaded.TryGetValue(path, out asset) && asset != null)
             {
                 return asset;
             }
@@ -215,16 +215,12 @@ namespace UnityEngine
             return asset;
         }
 
-        private static bool IsMissing(Object asset)
-        {
-            return asset == null;
-        }
-
+        /// <summary> Frees the asset's memory: the next Load reads it again; references stay usable. </summary>
         public static void UnloadAsset(Object asset)
         {
-            if (asset != null && !(asset is GameObject) && !(asset is Component))
+            foreach (var pair in Loaded.Where(p => ReferenceEquals(p.Value, asset)).ToList())
             {
-                asset.destroyed = true;
+                Loaded.Remove(pair.Key);
             }
         }
 

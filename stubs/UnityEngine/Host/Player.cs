@@ -125,10 +125,11 @@ namespace UnityEngine.Host
             Objects.Remove(prefab);
         }
 
+        /// <summary> The object at PATH: its first name may stand at any depth, an active object first. </summary>
         public static GameObject Find(string path)
         {
             var names = path.Split('/');
-            IEnumerable<GameObject> level = Objects.Where(o => ReferenceEquals(o.transform.parent, null));
+            IEnumerable<GameObject> level = Objects;
             GameObject found = null;
             foreach (var name in names)
             {
@@ -141,11 +142,6 @@ namespace UnityEngine.Host
                 level = found.transform.children.Select(t => t.gameObject);
             }
             return found;
-        }
-
-        public static IEnumerable<GameObject> Roots()
-        {
-            return Objects.Where(o => ReferenceEquals(o.transform.parent, null) && !o.destroyed).ToList();
         }
 
         public static List<string> TakeLog()

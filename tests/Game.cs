@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Assets.FenvilorLib.Unity3D.Application;
+using Assets.FenvilorLib.Unity3D.NativePlugins;
+using Assets.Scripts;
+using Phonics.Example;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+namespace Phonics.Tests
+{
+    /// <summary> Starts the game through the example's host, as a player would, on fresh or kept options. </summary>
+    internal static class Game
+    {
+        public static Host Start()
+        {
+            Environment.SetEnvironmentVariable("PHONICS_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "phonics-tests-" + Guid.NewGuid() + ".json"));
+            DesktopNativePlugin.Paid = false;
+            return Restart();
+        }
+
+        /// <summary> The program started again over the same options file. </summary>
+        public static Host Restart()
+        {
+            typeof(RewardsDataManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            var host = new Host();
+            host.Start();
+            return host;
+        }
+
+        /// <summary> From the start menu to the hub's strip, choosing the first platform on the way. </summary>
+        public static Host AtHub()
+        {
+            var host = Start();
+            Do(host, "tap PlayButton", "wait 2", "tap Platform1", "tap DoneButton", "wait 6");
+            return host;
+        }
+
+        public static void Do(Host host, params string[] commands)
+        {
+            foreach (var command in commands)
+            {
+                host.Execute(command);
+            }
+        }
+
+        public static string Page
+        {
+            get { return ApplicationBase.NavigationController.ActivPage().name; }
+        }
+
+        public static bool Playing(string clip)
+        {
+            return ApplicationBase.Current.GetComponents<AudioSource>().Any(s => s.clip != null && s.clip.name == "Sounds/" + clip && s.isPlaying);
+        }
+
+        public static void NoErrors()
+        {
+            Assert.Empty(Player.Errors);
+        }
+    }
+}
