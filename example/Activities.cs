@@ -1,5 +1,12 @@
+using System.Collections.Generic;
+using Assets.FenvilorLib.Unity3D.HandHint.Swipe;
+using Assets.FenvilorLib.Unity3D.HandHint.Tap;
+using Assets.FenvilorLib.Unity3D.Input;
 using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.Scripts.Pages;
+using Assets.Scripts.Pages.MakeWords;
+using UnityEngine;
+using UnityEngine.UI;
 
 namespace Phonics.Example
 {
@@ -8,7 +15,66 @@ namespace Phonics.Example
     {
         private PageBase LearnSounds()
         {
-            return Activity<LearnSoundsPage>("LearnSoundsPage", 5);
+            var page = Activity<LearnSoundsPage>("LearnSoundsPage", 5);
+            var go = page.gameObject;
+            NavigationButtons(page);
+            page.BackPanel = Node(go, "BackPanel").AddComponent<UIPanel>();
+            page.TouchReporter = go.AddComponent<PointerManipulationReporter>();
+            page.CubeTouchRegion = Node(go, "CubeRegion", 0, -40).AddComponent<BoxCollider2D>();
+            page.CubeTouchRegion.size = new Vector2(600, 520);
+            page.Baloons = new List<GameObject>();
+            for (var letter = 'a'; letter <= 'z'; letter++)
+            {
+                var balloon = Sprite(go, "Balloon_" + letter, "baloon_" + letter, -600 + (letter - 'a') * 48, 250, 44, 70, 5).gameObject;
+                balloon.SetActive(false);
+                page.Baloons.Add(balloon);
+            }
+            page.Cube3D = Cube(go);
+            page.Curtan = Curtain(go);
+            page.HintHandNext = Hand<TapHandHint>(go, "HintHandNext");
+            page.CubeHandHint = Hand<SwipeHandHint>(go, "CubeHandHint");
+            page.Slider = Node(go, "Slider").AddComponent<Slider>();
+            page.Text = Node(page.Slider.gameObject, "Text").AddComponent<Text>();
+            return page;
+        }
+
+        /// <summary> The letter cube on its table, with the four faces: near 1, right 2, far 3, left 4. </summary>
+        private static Cube3D Cube(GameObject parent)
+        {
+            var layout = Node(parent, "CubeLayout");
+            var table = Node(layout, "Table", 0, -40);
+            var cube = Node(table, "Cube").AddComponent<Cube3D>();
+            cube.RootLayout = layout;
+            cube.Table = table;
+            cube.Stand = Sprite(layout, "Stand", "stand", 0, -300, 600, 120, 3).transform;
+            cube.Camera = Node(layout, "CubeCamera").AddComponent<Camera>();
+            cube.NearFace = Face(cube, "NearFace", "1");
+            cube.RightFace = Face(cube, "RightFace", "2");
+            cube.FarFace = Face(cube, "FarFace", "3");
+            cube.LeftFace = Face(cube, "LeftFace", "4");
+            return cube;
+        }
+
+        private static CubeFace Face(Cube3D cube, string name, string suffix)
+        {
+            var go = Node(cube.gameObject, name);
+            var face = go.AddComponent<CubeFace>();
+            face.View = go.AddComponent<MeshRenderer>();
+            face.Sufix = suffix;
+            return face;
+        }
+
+        private static Curtan Curtain(GameObject parent)
+        {
+            var curtain = Sprite(parent, "Curtain", "curtain", 0, 0, 1280, 800, 40).gameObject.AddComponent<Curtan>();
+            curtain.OpenedYPosition = 800;
+            return curtain;
+        }
+
+        private static void NavigationButtons(GamePageBase page)
+        {
+            page.NextButton = Button(page.gameObject, "NextButton", "next_normal", 560, -320, 120, 120, 30);
+            page.PrevButton = Button(page.gameObject, "PrevButton", "prev_normal", -560, -320, 120, 120, 30);
         }
 
         private PageBase BuildLetterBlocks()

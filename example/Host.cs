@@ -196,9 +196,15 @@ namespace Phonics.Example
             {
                 return;
             }
+            var cube = go.GetComponent<Assets.Scripts.Pages.Cube3D>();
+            if (cube != null)
+            {
+                text.AppendLine("cube " + path + ": " + cube.GetVisibleFace().Name);
+            }
             foreach (var widget in go.GetComponents<UIWidget>())
             {
-                if (!widget.enabled || widget.alpha <= 0)
+                var screen = UICamera.mainCamera.WorldToScreenPoint(widget.transform.position);
+                if (!widget.enabled || widget.alpha <= 0 || screen.x < 0 || screen.y < 0 || screen.x > Screen.width || screen.y > Screen.height)
                 {
                     continue;
                 }

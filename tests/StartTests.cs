@@ -66,6 +66,7 @@ namespace Phonics.Tests
             Assert.Equal("LearnSoundsPage", Game.Page);
             Game.Do(host, "back", "wait 1");
             Assert.Equal("SelectGamePage", Game.Page);
+            Game.NoErrors();
         }
     }
 }
