@@ -1,9 +1,12 @@
 using System.Collections.Generic;
+using Assets.FenvilorLib.Unity3D.HandHint.Drag;
 using Assets.FenvilorLib.Unity3D.HandHint.Swipe;
 using Assets.FenvilorLib.Unity3D.HandHint.Tap;
 using Assets.FenvilorLib.Unity3D.Input;
+using Assets.FenvilorLib.Unity3D.Layout;
 using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.Scripts.Pages;
+using Assets.Scripts.Pages.BuildBlocks;
 using Assets.Scripts.Pages.MakeWords;
 using UnityEngine;
 using UnityEngine.UI;
@@ -79,7 +82,47 @@ namespace Phonics.Example
 
         private PageBase BuildLetterBlocks()
         {
-            return Activity<BuildLetterBlocksPage>("BuildLetterBlocksPage", 5);
+            var page = Activity<BuildLetterBlocksPage>("BuildLetterBlocksPage", 5);
+            var go = page.gameObject;
+            NavigationButtons(page);
+            page.BackPanel = Node(go, "BackPanel").AddComponent<UIPanel>();
+            page.TouchReporter = go.AddComponent<PointerManipulationReporter>();
+            page.CubeTouchRegion = Node(go, "CubeRegion", 0, 60).AddComponent<BoxCollider2D>();
+            page.CubeTouchRegion.size = new Vector2(500, 360);
+            page.LampsManager = Node(go, "Lamps").AddComponent<LampsManager>();
+            page.LampsManager.Lamps = new List<UISprite>();
+            for (var letter = 'a'; letter <= 'z'; letter++)
+            {
+                page.LampsManager.Lamps.Add(Sprite(page.LampsManager.gameObject, "Lamp_" + letter, "lamp_off", -600 + (letter - 'a') * 48, 340, 40, 40, 5));
+            }
+            page.Cube3D = Cube(go);
+            page.Curtan = Curtain(go);
+            page.GameLayout = Node(go, "GameLayout").AddComponent<Scaler>();
+            page.AnswersManager = Node(page.GameLayout.gameObject, "Answers").AddComponent<AnswersManager>();
+            page.AnswersManager.AnswerContainer = Node(page.AnswersManager.gameObject, "AnswerContainer", 0, -290);
+            page.AnswersManager.AnswersSetPrefab = AnswersSetPrefab();
+            page.AnswersManager.NextSetOffset = new Vector2(1400, 0);
+            page.NextButtonHandHint = Hand<TapHandHint>(go, "NextButtonHandHint");
+            page.TurnCubeHandHint = Hand<SwipeHandHint>(go, "TurnCubeHandHint");
+            page.DragStickerHandHint = Hand<DragHandHint>(go, "DragStickerHandHint");
+            return page;
+        }
+
+        /// <summary> A tray of four stickers; each sticker's picture and collider sit on its own object. </summary>
+        private static GameObject AnswersSetPrefab()
+        {
+            var prefab = Prefab("AnswersSet");
+            var set = prefab.AddComponent<AnswersSet>();
+            set.Answers = new List<CubeAnswer>();
+            for (var i = 0; i < 4; i++)
+            {
+                var view = Texture(prefab, "Answer" + (i + 1), null, -450 + i * 300, 0, 200, 200, 8);
+                var answer = view.gameObject.AddComponent<CubeAnswer>();
+                answer.View = view;
+                answer.BoxCollider = Collider(view.gameObject, 200, 200);
+                set.Answers.Add(answer);
+            }
+            return prefab;
         }
 
         private PageBase PopLetterBubbles()

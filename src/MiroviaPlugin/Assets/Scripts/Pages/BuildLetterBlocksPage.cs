@@ -902,7 +902,6 @@ namespace Assets.Scripts.Pages
 
             var curentSound = visibleFace.Name;
 
-            _lastSoundedItem = curentSound;
 
             if (visibleFace.IsUnlocked && !string.IsNullOrEmpty(curentSound))
             {
