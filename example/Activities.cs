@@ -8,6 +8,7 @@ using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.Scripts.Pages;
 using Assets.Scripts.Pages.BuildBlocks;
 using Assets.Scripts.Pages.MakeWords;
+using Assets.Scripts.Pages.PopLetterBubbles;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -127,7 +128,61 @@ namespace Phonics.Example
 
         private PageBase PopLetterBubbles()
         {
-            return Activity<PopLetterBubblesPage>("PopLetterBubblesPage", 3);
+            var page = Activity<PopLetterBubblesPage>("PopLetterBubblesPage", 3);
+            var go = page.gameObject;
+            var layout = Node(go, "GameLayout").AddComponent<Scaler>();
+            var factory = Node(go, "BubbleFactory").AddComponent<BubbleFactory>();
+            page.BubbleFactory = factory;
+            factory.GameLayout = layout;
+            factory.BubblesLayout = Node(layout.gameObject, "Bubbles");
+            factory.BubblePrefab = BubblePrefab();
+            factory.MinYSpeed = 170;
+            factory.MaxYSpeed = 220;
+            factory.correctRateDEBUG = 4;
+            factory.BubbleSize = 1;
+            factory.Rate = Label(Node(factory.gameObject, "RateSlider"), "Rate", string.Empty, 0, 0, 1);
+            factory.Speed = Label(Node(factory.gameObject, "SpeedSlider"), "Speed", string.Empty, 0, 0, 1);
+            factory.Correct = Label(Node(factory.gameObject, "CorrectSlider"), "Correct", string.Empty, 0, 0, 1);
+            factory.Size = Label(Node(factory.gameObject, "SizeSlider"), "Size", string.Empty, 0, 0, 1);
+            foreach (var label in new[] { factory.Rate, factory.Speed, factory.Correct, factory.Size })
+            {
+                label.transform.parent.gameObject.SetActive(false);
+            }
+            factory.ShowSlidersButton = Node(factory.gameObject, "ShowSlidersButton").AddComponent<UIButtonLockable>();
+            page.Bottle = Node(go, "Bottle", 520, -200).AddComponent<Bottle>();
+            page.Bottle.ColoredLayout = Texture(page.Bottle.gameObject, "Colored", "Images/Bubbles/bottle", 0, 0, 160, 300, 6);
+            page.Bottle.Water = Texture(page.Bottle.gameObject, "Water", "Images/Bubbles/water", 0, 0, 160, 300, 5);
+            page.Bottle.DurationSec = 30;
+            var pause = Button(go, "PauseButton", "button_pause_normal", 560, 320, 120, 120, 30);
+            page.ButtonPause = pause.AddComponent<UIButtonSimple>();
+            var image = pause.AddComponent<UIImageButtonSimple>();
+            image.TargetUiSprite = pause.GetComponent<UISprite>();
+            image.NormalSpriteName = "button_pause_normal";
+            image.PressedSpriteName = "button_pause_pressed";
+            page.LeftWall = Node(go, "LeftWall");
+            page.RightWall = Node(go, "RightWall");
+            return page;
+        }
+
+        /// <summary> A bubble: its picture, letter, star, splash layers and a round collider that hears the taps. </summary>
+        private static GameObject BubblePrefab()
+        {
+            var prefab = Prefab("Bubble");
+            var bubble = prefab.AddComponent<Bubble>();
+            bubble.BubbleLayout = prefab.transform;
+            bubble.Background = Sprite(prefab, "Background", null, 0, 0, 120, 120, 10);
+            bubble.Label = Label(prefab, "Label", string.Empty, 0, 0, 11);
+            bubble.Star = Sprite(prefab, "Star", null, 0, 0, 80, 80, 11);
+            bubble.SplashLayers = new List<UISprite>();
+            for (var i = 0; i < 3; i++)
+            {
+                bubble.SplashLayers.Add(Sprite(prefab, "Splash" + i, "bubble_splash_0_" + i, 0, 0, 140, 140, 12));
+            }
+            bubble.ColoredSplashLayer = Sprite(prefab, "ColoredSplash", "bubble_splash_colored", 0, 0, 140, 140, 12);
+            bubble.CircleCollider2D = prefab.AddComponent<CircleCollider2D>();
+            bubble.CircleCollider2D.radius = 60;
+            bubble.EventListener = prefab.AddComponent<UIEventListener>();
+            return prefab;
         }
 
         private PageBase MakeWords()

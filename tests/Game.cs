@@ -15,10 +15,11 @@ namespace Phonics.Tests
     /// <summary> Starts the game through the example's host, as a player would, on fresh or kept options. </summary>
     internal static class Game
     {
-        public static Host Start()
+        /// <summary> A first start; paid: the store answers that the full version was bought. </summary>
+        public static Host Start(bool paid = false)
         {
             Environment.SetEnvironmentVariable("PHONICS_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "phonics-tests-" + Guid.NewGuid() + ".json"));
-            DesktopNativePlugin.Paid = false;
+            DesktopNativePlugin.Paid = paid;
             return Restart();
         }
 
@@ -32,9 +33,9 @@ namespace Phonics.Tests
         }
 
         /// <summary> From the start menu to the hub's strip, choosing the first platform on the way. </summary>
-        public static Host AtHub()
+        public static Host AtHub(bool paid = false)
         {
-            var host = Start();
+            var host = Start(paid);
             Do(host, "tap PlayButton", "wait 2", "tap Platform1", "tap DoneButton", "wait 6");
             return host;
         }
