@@ -10,6 +10,7 @@ using Assets.Scripts.Pages.BuildBlocks;
 using Assets.Scripts.Pages.MakeWords;
 using Assets.Scripts.Pages.PopLetterBubbles;
 using UnityEngine;
+using UnityEngine.Host;
 using UnityEngine.UI;
 
 namespace Phonics.Example
@@ -187,7 +188,47 @@ namespace Phonics.Example
 
         private PageBase MakeWords()
         {
-            return Activity<MakeWordsPage>("MakeWordsPage", 5);
+            var page = Activity<MakeWordsPage>("MakeWordsPage", 5);
+            var go = page.gameObject;
+            NavigationButtons(page);
+            page.PointerManipulationReporter = go.AddComponent<PointerManipulationReporter>();
+            page.GameLayout = Node(go, "GameLayout").AddComponent<Scaler>();
+            page.Answer = Texture(page.GameLayout.gameObject, "Answer", null, 0, 120, 256, 256, 2);
+            Collider(page.Answer.gameObject, 256, 256);
+            page.PlacesLayout = Node(page.GameLayout.gameObject, "Places");
+            page.PiecesLayout = Node(page.GameLayout.gameObject, "Pieces");
+            page.PiecePrefab = PiecePrefab();
+            page.Curtan = Curtain(go);
+            page.Curtan.transform.localPosition = new Vector3(0, 120);
+            page.Curtan.ClosedYPosition = 120;
+            page.Curtan.OpenedYPosition = 520;
+            page.Hands = Node(go, "Hands", 0, -520).AddComponent<Hands>();
+            page.Hands.BottomYPosition = -520;
+            page.Hands.TopYPosition = -300;
+            page.Hands.Views = new List<UISprite>
+            {
+                Sprite(page.Hands.gameObject, "LeftHand", "Hand_1", -300, 0, 200, 200, 45),
+                Sprite(page.Hands.gameObject, "RightHand", "Hand_1", 300, 0, 200, 200, 45)
+            };
+            page.NextButtonHandHint = Hand<TapHandHint>(go, "NextButtonHandHint");
+            var atlas = Prefab("MakeWordsPieces Atlas");
+            atlas.AddComponent<UIAtlas>();
+            Player.RegisterPrefab("Images/MakeWords/PuzzlePieces/MakeWordsPieces Atlas", atlas);
+            return page;
+        }
+
+        /// <summary> A jigsaw piece: its three layers, its letter, its collider and the rope it hangs on. </summary>
+        private static GameObject PiecePrefab()
+        {
+            var prefab = Prefab("Piece");
+            var piece = prefab.AddComponent<Piece>();
+            piece.ColoredLayer = Sprite(prefab, "Colored", null, 0, 0, 360, 250, 21);
+            piece.ShadowLayer = Sprite(prefab, "Shadow", null, 0, 0, 360, 250, 22);
+            piece.ForegroundLayer = Sprite(prefab, "Foreground", null, 0, 0, 360, 250, 23);
+            piece.Label = Label(prefab, "Label", string.Empty, 0, 0, 24);
+            piece.BoxCollider = Collider(prefab, 350, 250);
+            piece.Rope = Sprite(prefab, "Rope", "rope", 0, 125, 8, 2, 11);
+            return prefab;
         }
 
         private PageBase Bowling()

@@ -130,9 +130,10 @@ namespace UnityEngine
             return N.Matrix4x4.Invert(WorldMatrix(), out inverse) ? From(N.Vector3.TransformNormal(To(vector), inverse)) : Vector3.zero;
         }
 
+        /// <summary> Moves along the object's own axes by a distance in world units. </summary>
         public void Translate(Vector3 translation)
         {
-            _localPosition += From(N.Vector3.Transform(To(translation), LocalRotation()));
+            position += From(N.Vector3.Transform(To(translation), WorldRotation()));
         }
 
         internal Vector3 LossyScale()

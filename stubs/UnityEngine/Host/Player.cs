@@ -125,16 +125,20 @@ namespace UnityEngine.Host
             Objects.Remove(prefab);
         }
 
-        /// <summary> The object at PATH: its first name may stand at any depth, an active object first. </summary>
+        /// <summary> The object at PATH: its first name may stand at any depth, an active object first; NAME#N is the N-th active one of that name. </summary>
         public static GameObject Find(string path)
         {
             var names = path.Split('/');
             IEnumerable<GameObject> level = Objects;
             GameObject found = null;
-            foreach (var name in names)
+            foreach (var segment in names)
             {
+                var hash = segment.LastIndexOf('#');
+                var name = hash > 0 ? segment.Substring(0, hash) : segment;
                 var matches = level.Where(o => o.name == name && !o.destroyed).ToList();
-                found = matches.FirstOrDefault(o => o.activeInHierarchy) ?? matches.FirstOrDefault();
+                found = hash > 0
+                    ? matches.Where(o => o.activeInHierarchy).Skip(int.Parse(segment.Substring(hash + 1)) - 1).FirstOrDefault()
+                    : matches.FirstOrDefault(o => o.activeInHierarchy) ?? matches.FirstOrDefault();
                 if (found == null)
                 {
                     return null;
