@@ -6,6 +6,7 @@ using Assets.FenvilorLib.Unity3D.Input;
 using Assets.FenvilorLib.Unity3D.Layout;
 using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.Scripts.Pages;
+using Assets.Scripts.Pages.Bowling;
 using Assets.Scripts.Pages.BuildBlocks;
 using Assets.Scripts.Pages.MakeWords;
 using Assets.Scripts.Pages.PopLetterBubbles;
@@ -233,7 +234,55 @@ namespace Phonics.Example
 
         private PageBase Bowling()
         {
-            return Activity<BowlingPage>("BowlingPage", 5);
+            var page = Activity<BowlingPage>("BowlingPage", 5);
+            var go = page.gameObject;
+            page.ManipulationReporter = go.AddComponent<PointerManipulationReporter>();
+            page.GameDisplay = Sprite(go, "GameDisplay", "0", 540, 320, 80, 100, 5);
+            for (var i = 0; i < 3; i++)
+            {
+                var answer = Node(go, "Answer" + (i + 1), -350 + i * 350, 260).AddComponent<Answer>();
+                Set(answer, "View", Texture(answer.gameObject, "Picture", null, 0, 0, 200, 200, 4));
+                Set(answer, "_boxCollider", Collider(answer.gameObject, 200, 200));
+                answer.Shutter = Texture(answer.gameObject, "Shutter", "Images/Bowling/shutter", 0, 0, 210, 210, 6);
+                answer.OpenedShutterYPosition = 220;
+                page.Answers.Add(answer);
+                var lane = Node(go, "Lane" + (i + 1), -350 + i * 350, 90).AddComponent<BallTargetPosition>();
+                lane.BoxCollider = Collider(lane.gameObject, 240, 120);
+                lane.Answer = answer;
+                lane.BallAngle = 30 - i * 30;
+                page.TargetPositions.Add(lane);
+            }
+            page.CardsBoxCollider = Collider(Node(go, "Cards", -450, -250), 260, 200);
+            for (var i = 0; i < 5; i++)
+            {
+                var card = Node(page.CardsBoxCollider.gameObject, "Card" + (i + 1)).AddComponent<Card>();
+                var layout = Node(card.gameObject, "Layout", i * 4, i * 4);
+                Set(card, "CardLayout", layout);
+                Set(card, "View", Texture(layout, "Picture", null, 0, 0, 240, 180, 10 + i * 2));
+                card.Depth = i + 1;
+                page.Cards.Add(card);
+            }
+            page.BallStartPosition = new Vector2(0, -300);
+            page.CurrentBall = Ball(go, "Ball", 0, -300);
+            for (var i = 0; i < 3; i++)
+            {
+                page.BallsFromBox.Add(Ball(go, "SpareBall" + (i + 1), 360 + i * 90, -330));
+            }
+            page.BallsColors = new List<Color> { Color.blue, Color.black, Color.white, new Color(1, 0, 0, 1), new Color(0, 1, 0, 1) };
+            return page;
+        }
+
+        private static Ball Ball(GameObject parent, string name, float x, float y)
+        {
+            var go = Node(parent, name, x, y);
+            var ball = go.AddComponent<Ball>();
+            ball.RootLayout = go;
+            ball.ScaleCoeff = 0.5f;
+            ball.Shadow = Sprite(go, "Shadow", "ball_shadow", 0, -10, 120, 120, 2);
+            ball.ColoredLayout = Sprite(go, "Colored", "ball", 0, 0, 120, 120, 3);
+            ball.Design = Sprite(go, "Design", "Design_1", 0, 0, 120, 120, 4);
+            ball.Lightning = Sprite(go, "Lightning", "ball_lightning", 0, 0, 120, 120, 5);
+            return ball;
         }
 
         private PageBase FerrisWheel()
