@@ -8,6 +8,7 @@ using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.Scripts.Pages;
 using Assets.Scripts.Pages.Bowling;
 using Assets.Scripts.Pages.BuildBlocks;
+using Assets.Scripts.Pages.FerrisWheel;
 using Assets.Scripts.Pages.MakeWords;
 using Assets.Scripts.Pages.PopLetterBubbles;
 using UnityEngine;
@@ -287,7 +288,32 @@ namespace Phonics.Example
 
         private PageBase FerrisWheel()
         {
-            return Activity<FerrisWheelPage>("FerrisWheelPage", 6);
+            var page = Activity<FerrisWheelPage>("FerrisWheelPage", 6);
+            var go = page.gameObject;
+            page.Wheel = Sprite(go, "Wheel", "wheel", 0, 60, 560, 560, 2).gameObject.AddComponent<Wheel>();
+            for (var i = 0; i < 6; i++)
+            {
+                var angle = (-90 + i * 60) * Mathf.Deg2Rad;
+                var cabin = Sprite(page.Wheel.gameObject, "Cabin" + (i + 1), "cabin", 250 * (float)System.Math.Cos(angle), 250 * (float)System.Math.Sin(angle), 160, 120, 3).gameObject.AddComponent<Cabin>();
+                cabin.BoxCollider = Collider(cabin.gameObject, 160, 120);
+                cabin.Kid = Sprite(cabin.gameObject, "Kid", null, 0, 10, 80, 80, 4);
+                var text = Node(cabin.gameObject, "Text", 0, -30);
+                cabin.Prefix = Label(text, "Prefix", string.Empty, -20, 0, 5);
+                cabin.Letter = Label(text, "Letter", string.Empty, 40, 0, 5);
+                page.Cabins.Add(cabin);
+            }
+            for (var i = 0; i < 6; i++)
+            {
+                var kid = Sprite(go, "Kid" + (i + 1), null, (i < 3 ? -560 : 320) + i % 3 * 120, -260, 110, 200, 10).gameObject.AddComponent<Kid>();
+                kid.View = kid.GetComponent<UISprite>();
+                kid.KidNumber = i + 1;
+                kid.BoxCollider = Collider(kid.gameObject, 110, 120);
+                kid.KidBoxCollider = Collider(Node(kid.gameObject, "Balloon", 0, 130), 90, 90);
+                kid.Label = Label(kid.KidBoxCollider.gameObject, "Label", string.Empty, 0, 0, 11);
+                page.Kids.Add(kid);
+            }
+            page.HintHand = Hand<TapHandHint>(Node(go, "HintHandPivot"), "HintHand");
+            return page;
         }
 
         private PageBase IdentifyVowel()

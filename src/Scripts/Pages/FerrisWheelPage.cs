@@ -245,7 +245,7 @@ namespace Assets.Scripts.Pages
 
 		private void SetDownCabinAndTouches()
 		{
-			_downCabin = Cabins.OrderBy(c => c.transform.localPosition.y).First();
+			_downCabin = Cabins.OrderBy(c => c.transform.position.y).First();
 			Cabins.ForEach(c =>
 			{
 				c.IsDown = false;
