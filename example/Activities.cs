@@ -9,6 +9,7 @@ using Assets.Scripts.Pages;
 using Assets.Scripts.Pages.Bowling;
 using Assets.Scripts.Pages.BuildBlocks;
 using Assets.Scripts.Pages.FerrisWheel;
+using Assets.Scripts.Pages.IdentifyVowel;
 using Assets.Scripts.Pages.MakeWords;
 using Assets.Scripts.Pages.PopLetterBubbles;
 using UnityEngine;
@@ -318,7 +319,25 @@ namespace Phonics.Example
 
         private PageBase IdentifyVowel()
         {
-            return Activity<IdentifyVowelPage>("IdentifyVowelPage", 12);
+            var page = Activity<IdentifyVowelPage>("IdentifyVowelPage", 12);
+            var go = page.gameObject;
+            page.GameLayout = Node(go, "GameLayout").AddComponent<Scaler>();
+            page.DuckSet = Node(page.GameLayout.gameObject, "Ducks", 0, 120).AddComponent<DuckSet>();
+            page.DuckSet.DuckPrefab = Prefab("Duck");
+            var duck = page.DuckSet.DuckPrefab.AddComponent<Duck>();
+            duck.View = Sprite(duck.gameObject, "View", "Duck_1", 0, 0, 160, 160, 5);
+            duck.Label = Label(duck.gameObject, "Label", string.Empty, 0, 20, 6);
+            var gun = Sprite(page.GameLayout.gameObject, "WaterGun", "water_gun", 0, -260, 140, 200, 8).gameObject;
+            page.WaterGun = gun.AddComponent<WaterGun>();
+            page.WaterGun.BoxCollider = Collider(gun, 140, 200);
+            page.WaterGun.MinXPosition = -600;
+            page.WaterGun.MaxXPosition = 600;
+            page.WaterGun.Jet = Sprite(gun, "Jet", "Jet_1", 0, 200, 40, 300, 7);
+            page.WaterGun.HintHand = Hand<DragHandHint>(gun, "HintHand");
+            page.GameDisplay = Node(go, "GameDisplay", 540, 300).AddComponent<GameDisplay>();
+            page.GameDisplay.Tens = Sprite(page.GameDisplay.gameObject, "Tens", "0", -30, 0, 60, 90, 5);
+            page.GameDisplay.Units = Sprite(page.GameDisplay.gameObject, "Units", "0", 30, 0, 60, 90, 5);
+            return page;
         }
 
         private PageBase WackMole()
