@@ -11,6 +11,7 @@ using Assets.Scripts.Pages.BuildBlocks;
 using Assets.Scripts.Pages.FerrisWheel;
 using Assets.Scripts.Pages.IdentifyVowel;
 using Assets.Scripts.Pages.MakeWords;
+using Assets.Scripts.Pages.WackMole;
 using Assets.Scripts.Pages.PopLetterBubbles;
 using UnityEngine;
 using UnityEngine.Host;
@@ -342,7 +343,33 @@ namespace Phonics.Example
 
         private PageBase WackMole()
         {
-            return Activity<WackMolePage>("WackMolePage", 3);
+            var page = Activity<WackMolePage>("WackMolePage", 3);
+            var go = page.gameObject;
+            page.ManipulationReporter = go.AddComponent<PointerManipulationReporter>();
+            var word = Node(go, "Word", 0, 250);
+            page.PrefixLabel = Label(word, "Prefix", string.Empty, -80, 0, 5);
+            page.MiddleLabel = Label(word, "Middle", string.Empty, 0, 0, 5);
+            page.SuffixLabel = Label(word, "Suffix", string.Empty, 80, 0, 5);
+            page.Timer = Node(go, "Lamps", 0, 340).AddComponent<LampsTimer>();
+            for (var i = 0; i < 10; i++)
+            {
+                var lamp = Sprite(page.Timer.gameObject, "Lamp" + (i + 1), "lamp", -270 + i * 60, 0, 50, 50, 5).gameObject.AddComponent<Lamp>();
+                lamp.Index = i;
+                lamp.Light = Sprite(lamp.gameObject, "Light", "lamp_light", 0, 0, 50, 50, 6);
+                page.Timer.Lamps.Add(lamp);
+            }
+            for (var i = 0; i < 9; i++)
+            {
+                var hole = Node(go, "Hole" + (i + 1), -400 + i % 3 * 400, 60 - i / 3 * 180);
+                var mole = Sprite(hole, "Mole" + (i + 1), "mole", 0, -100, 140, 150, 10 + i).gameObject.AddComponent<Mole>();
+                mole.MinYPosition = -100;
+                mole.MaxYPosition = 0;
+                mole.BoxCollider = Collider(mole.gameObject, 140, 150);
+                mole.Label = Label(mole.gameObject, "Label", string.Empty, 0, 40, 20 + i);
+                mole.Light = Sprite(mole.gameObject, "Light", "Light_Correct", 0, 0, 180, 200, 9);
+                page.Moles.Add(mole);
+            }
+            return page;
         }
     }
 }

@@ -72,6 +72,7 @@ public class Mole : MonoBehaviour
 	
      public void MoveDownAnimation()
      {
+          IsActive = false;
           MoveAnimation(MinYPosition, () =>
           {
                IsActive = false;
