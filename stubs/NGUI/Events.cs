@@ -133,12 +133,16 @@ public class UICamera : MonoBehaviour
 
     private static int RaycastDepth(GameObject go)
     {
-        var depth = int.MinValue;
-        foreach (var widget in go.GetComponentsInChildren<UIWidget>())
+        var own = go.GetComponent<UIWidget>();
+        var depth = own != null ? own.depth : int.MaxValue;
+        if (own == null)
         {
-            depth = System.Math.Max(depth, widget.depth);
+            foreach (var widget in go.GetComponentsInChildren<UIWidget>())
+            {
+                depth = System.Math.Min(depth, widget.depth);
+            }
         }
-        depth = depth == int.MinValue ? 0 : depth;
+        depth = depth == int.MaxValue ? 0 : depth;
         for (var t = go.transform; t != null; t = t.parent)
         {
             var panel = t.GetComponent<UIPanel>();

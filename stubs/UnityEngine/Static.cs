@@ -168,7 +168,7 @@ namespace UnityEngine
 
         public static Object Load(string path)
         {
-            return Load(path, typeof(Texture2D));
+            return Load(path, typeof(Object));
         }
 
         public static T Load<T>(string path) where T : Object
@@ -179,11 +179,12 @@ namespace UnityEngine
         private static Object Load(string path, Type type)
         {
             Object asset;
-            if (Loaded.TryGetValue(path, out asset) && asset != null)
+            var key = type.Name + ":" + path;
+            if (Loaded.TryGetValue(key, out asset) && asset != null)
             {
                 return asset;
             }
-            asset = Player.Prefab(path);
+            asset = type == typeof(GameObject) || type == typeof(Object) ? Player.Prefab(path) : null;
             if (asset == null)
             {
                 var file = Directory.Exists(Path.GetDirectoryName(Path.Combine(Root, path)))
@@ -211,7 +212,7 @@ namespace UnityEngine
                 }
                 asset.name = path;
             }
-            Loaded[path] = asset;
+            Loaded[key] = asset;
             return asset;
         }
 

@@ -292,7 +292,7 @@ namespace Assets.Scripts.Pages
 																				);
 
 			RewardsDataManager.Instance.AttachDecoration(decoration.Model.Id, decoration.transform.localPosition);
-			NewAttachedDecoration(newAttachedDecoration);
+			NewAttachedDecoration(decoration.Model);
 			Destroy(decoration.gameObject);
 		}
 
