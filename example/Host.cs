@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using Assets.FenvilorLib.Unity3D.Application;
+using Assets.FenvilorLib.Unity3D.NativePlugins;
 using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.FenvilorLib.Unity3D.Popup;
 using Assets.Scripts.Pages.SelectGame;
@@ -24,6 +25,7 @@ namespace Phonics.Example
         public void Start()
         {
             Player.Reset();
+            DesktopNativePlugin.PromoCodeDialogOpen = false;
             Screen.SetResolution(1280, 800, false);
             Scene = Scene.Build();
             Wait(0.2f);
@@ -66,7 +68,12 @@ namespace Phonics.Example
                     output = Open(rest);
                     break;
                 case "code":
-                    output = "the promo-code dialog is not open";
+                    output = DesktopNativePlugin.PromoCodeDialogOpen ? string.Empty : "the promo-code dialog is not open";
+                    if (output.Length == 0)
+                    {
+                        DesktopNativePlugin.TypePromoCode(rest);
+                        Wait(0.1f);
+                    }
                     break;
                 case "quit":
                     Ended = true;

@@ -36,8 +36,14 @@ namespace Phonics.Tests
         public static Host AtHub(bool paid = false)
         {
             var host = Start(paid);
-            Do(host, "tap PlayButton", "wait 2", "tap Platform1", "tap DoneButton", "wait 6");
+            ToStrip(host);
             return host;
+        }
+
+        /// <summary> From the start menu to the hub on its first visit: the activation dialog gets a code it refuses, then the first platform is chosen. </summary>
+        public static void ToStrip(Host host)
+        {
+            Do(host, "tap PlayButton", "wait 2", "code NOT-A-CODE", "tap OkButton", "wait 2", "tap Platform1", "tap DoneButton", "wait 6");
         }
 
         public static void Do(Host host, params string[] commands)

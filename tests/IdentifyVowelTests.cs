@@ -80,7 +80,8 @@ namespace Phonics.Tests
             Game.Start(true);
             Application.AppOptions.Ducks_PassedLevelsToReward = 10;
             var host = Game.Restart();
-            Game.Do(host, "tap PlayButton", "wait 2", "tap Platform1", "tap DoneButton", "wait 6", "tap IdentifyVowelButton", "wait 7");
+            Game.ToStrip(host);
+            Game.Do(host, "tap IdentifyVowelButton", "wait 7");
             Assert.Equal(2, Page.DuckSet.Ducks.Count(Vowel));
             Game.NoErrors();
         }

@@ -71,7 +71,8 @@ namespace Phonics.Tests
             Application.AppOptions.LearnSounds_LastUnlockedLetter = 26;
             Application.AppOptions.LearnSounds_CurrentLetterIndex = 25;
             var host = Game.Restart();
-            Game.Do(host, "tap PlayButton", "wait 2", "tap Platform1", "tap DoneButton", "wait 6", "tap LearnSoundsButton", "wait 4");
+            Game.ToStrip(host);
+            Game.Do(host, "tap LearnSoundsButton", "wait 4");
             Assert.Equal("z_2", Face(host));
             Game.Do(host, "tap NextButton", "wait 5");
             Assert.Equal("a_1", Face(host));
@@ -86,7 +87,8 @@ namespace Phonics.Tests
             Game.Start();
             Application.AppOptions.LearnSounds_PassedLettersCountToReward = 4;
             var host = Game.Restart();
-            Game.Do(host, "tap PlayButton", "wait 2", "tap Platform1", "tap DoneButton", "wait 6", "tap LearnSoundsButton", "wait 4");
+            Game.ToStrip(host);
+            Game.Do(host, "tap LearnSoundsButton", "wait 4");
             Game.Do(host, "drag CubeRegion -150 0", "wait 2");
             for (var face = 2; face <= 4; face++)
             {

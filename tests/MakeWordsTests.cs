@@ -81,7 +81,8 @@ namespace Phonics.Tests
             Game.Start(true);
             new Assets.Scripts.OptionsProvider().MakeWords_WordToOpenIndex = 35;
             var host = Game.Restart();
-            Game.Do(host, "tap PlayButton", "wait 2", "tap Platform1", "tap DoneButton", "wait 6", "tap MakeWordsButton", "wait 4");
+            Game.ToStrip(host);
+            Game.Do(host, "tap MakeWordsButton", "wait 4");
             Assert.Equal("sand", Page.CurrentWord);
             Game.Do(host, "tap NextButton", "wait 4");
             Assert.Equal("ant", Page.CurrentWord);

@@ -35,6 +35,7 @@ namespace Phonics.Tests
             Assert.Equal("SelectGamePage", Game.Page);
             Assert.True(Player.Find("SelectPlatformMenu").activeInHierarchy);
             Assert.False(Player.Find("StripGamesButtons").activeInHierarchy);
+            Game.Do(host, "code NOT-A-CODE", "tap OkButton", "wait 2");
             Assert.Contains("sound Sounds/Rewards/Rewards_Float_Select", host.Execute("look"));
 
             Game.Do(host, "tap Platform2", "tap DoneButton", "wait 6");

@@ -21,7 +21,8 @@ namespace Phonics.Tests
             Assert.Contains("sprite StartMenuPage/FullVersionButton: full_version", look);
             Assert.False(ApplicationBase.Current.IsFullVersion);
 
-            Game.Do(host, "tap PlayButton", "wait 2", "tap Platform1", "tap DoneButton", "wait 6", "tap BowlingButton", "wait 1");
+            Game.ToStrip(host);
+            Game.Do(host, "tap BowlingButton", "wait 1");
             Assert.Equal("SelectGamePage", Game.Page);
             Assert.Single(Object.FindObjectsOfType<ImagePopUp>());
             Game.NoErrors();

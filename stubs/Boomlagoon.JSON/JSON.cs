@@ -135,6 +135,21 @@ namespace Boomlagoon.JSON
             _values.Add(new KeyValuePair<string, JSONValue>(key, value));
         }
 
+        public static JSONObject Parse(string text)
+        {
+            try
+            {
+                using (var document = JsonDocument.Parse(text))
+                {
+                    return JSONValue.From(document.RootElement).Obj;
+                }
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+        }
+
         public IEnumerator<KeyValuePair<string, JSONValue>> GetEnumerator()
         {
             return _values.GetEnumerator();

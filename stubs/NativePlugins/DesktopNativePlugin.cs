@@ -73,9 +73,19 @@ namespace Assets.FenvilorLib.Unity3D.NativePlugins
             return false;
         }
 
+        public static bool PromoCodeDialogOpen { get; set; }
+
         public void ShowPromoCodeActivationDialog()
         {
+            PromoCodeDialogOpen = true;
             Player.Record("device: promo-code dialog");
+        }
+
+        /// <summary> The host's text typed into the promo-code dialog, handed to the app as the phone would. </summary>
+        public static void TypePromoCode(string code)
+        {
+            PromoCodeDialogOpen = false;
+            Application.ApplicationBase.Current.gameObject.SendMessage("OnPromoCodeEntered", code);
         }
 
         public void BuyFullVersion()

@@ -4,6 +4,7 @@ using Assets.FenvilorLib.Unity3D.LocalStorage;
 using Assets.FenvilorLib.Unity3D.NativePlugins;
 using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.FenvilorLib.Unity3D.Popup;
+using Assets.FenvilorLib.Unity3D.PromoCode;
 using UnityEngine;
 
 namespace Assets.FenvilorLib.Unity3D.Application
@@ -22,6 +23,7 @@ namespace Assets.FenvilorLib.Unity3D.Application
         public string BuildName = "AndroidFree";
         public List<string> PromoApps = new List<string>();
         private bool _fullVersionBought;
+        private ActivationHelper _activationHelper;
 
         public static ApplicationBase Current { get; private set; }
 
@@ -51,7 +53,7 @@ namespace Assets.FenvilorLib.Unity3D.Application
             Current = this;
             BackNavigationByEscape = true;
             NavigationController = new NavigationController();
-            PromoNotifyManager = new NotifyManager();
+            PromoNotifyManager = new NotifyManager(_activationHelper = new ActivationHelper());
             NotifyManager.PopUpIsShowing = false;
         }
 
@@ -64,6 +66,11 @@ namespace Assets.FenvilorLib.Unity3D.Application
         private void OnFullVersionBought()
         {
             _fullVersionBought = true;
+        }
+
+        private void OnPromoCodeEntered(string code)
+        {
+            _activationHelper.OnCodeEntered(code);
         }
     }
 }

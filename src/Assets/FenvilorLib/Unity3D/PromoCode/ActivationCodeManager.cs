@@ -17,6 +17,9 @@ namespace Assets.FenvilorLib.Unity3D.PromoCode
 
     public ActivationCodeManager(string pathToJson)
     {
+      var codes = UnityEngine.Resources.Load<UnityEngine.TextAsset>(System.IO.Path.ChangeExtension(pathToJson, null));
+      foreach (var code in Boomlagoon.JSON.JSONObject.Parse(codes.text))
+        _activationCodes[code.Key] = DateTime.Parse(code.Value.Str, System.Globalization.CultureInfo.InvariantCulture);
     }
 
 		public ActivationResult TryActivate(string code)

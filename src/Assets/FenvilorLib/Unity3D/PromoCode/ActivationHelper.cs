@@ -29,7 +29,7 @@ namespace Assets.FenvilorLib.Unity3D.PromoCode
 
     public override bool NeedShowPopUp
     {
-      get { return true; }
+      get { return !ApplicationBase.Options.IsActivated; }
     }
 
     public override void Init()
@@ -46,6 +46,18 @@ namespace Assets.FenvilorLib.Unity3D.PromoCode
     public override void UnloadResoursesIfNotShowed()
     {
     }
+
+		public void OnCodeEntered(string code)
+		{
+			NotifyManager.PopUpIsShowing = false;
+			var result = _activationManager.TryActivate(code);
+			if (result == ActivationCodeManager.ActivationResult.Success)
+				ShowSuccessMessage();
+			else if (result == ActivationCodeManager.ActivationResult.ExpiredCode)
+				ShowUnsuccessMessage(ExpiredTitle, ExpiredMessage);
+			else
+				ShowUnsuccessMessage(InvalidTitle, InvalidMessage);
+		}
 
 		private UIButtonSimple ShowInfoPopUp(string titleMessage, string infoMessage)
 		{
