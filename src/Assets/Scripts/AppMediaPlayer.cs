@@ -57,7 +57,7 @@ namespace Assets.Scripts
         public void PlayParkAmbience()
         {
             var ambience = Source(ParkAmbienceName);
-            if (!ambience.isPlaying)
+            if (Application.AppOptions.PlayBackgroundSound && !ambience.isPlaying)
             {
                 ambience.loop = true;
                 ambience.Play();
