@@ -176,7 +176,7 @@ namespace Phonics.Example
             return string.Empty;
         }
 
-        /// <summary> The active page, its pop-ups, the visible widgets and the sounds played since the last look. </summary>
+        /// <summary> The active page, its pop-ups, the visible widgets, the running animators and what was played since the last look. </summary>
         public string Look()
         {
             var text = new StringBuilder();
@@ -202,6 +202,11 @@ namespace Phonics.Example
             if (!go.activeInHierarchy)
             {
                 return;
+            }
+            var animator = go.GetComponent<Animator>();
+            if (animator != null && animator.enabled)
+            {
+                text.AppendLine("animator " + path + ": on");
             }
             var cube = go.GetComponent<Assets.Scripts.Pages.Cube3D>();
             if (cube != null)

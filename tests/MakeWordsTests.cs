@@ -54,6 +54,9 @@ namespace Phonics.Tests
 
             host.Execute("tap Answer");
             Assert.Contains("sound Sounds/words/ant", host.Execute("look"));
+            host.Execute("tap Pieces/Piece(Clone)#1");
+            host.Execute("wait 0.5");
+            Assert.Contains("sound Sounds/MakeWords/letters/a", host.Execute("look"));
             Game.NoErrors();
         }
 

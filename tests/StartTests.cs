@@ -54,7 +54,9 @@ namespace Phonics.Tests
         public void AFreeActivityOpensAndALockedOneOffersTheFullVersion()
         {
             var host = Game.AtHub();
-            Assert.Contains("texture SelectGamePage/StripGamesButtons/Strip/PopLetterBubblesButton: Images/SelectGame/locked", host.Execute("look"));
+            var hub = host.Execute("look");
+            Assert.Contains("texture SelectGamePage/StripGamesButtons/Strip/PopLetterBubblesButton: Images/SelectGame/locked", hub);
+            Assert.Contains("animator SelectGamePage/StripGamesButtons/Strip/LearnSoundsButton: on", hub);
 
             host.Execute("tap PopLetterBubblesButton");
             Assert.Equal("SelectGamePage", Game.Page);
