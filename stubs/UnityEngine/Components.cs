@@ -258,12 +258,6 @@ namespace UnityEngine
             _floats[propertyName] = value;
         }
 
-        public float GetFloat(string propertyName)
-        {
-            float value;
-            return _floats.TryGetValue(propertyName, out value) ? value : 0;
-        }
-
         public void SetTexture(string propertyName, Texture texture)
         {
             _textures[propertyName] = texture;
@@ -355,8 +349,6 @@ namespace UnityEngine
 
     public sealed class Animator : Behaviour
     {
-        private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
-
         public void Play(string stateName)
         {
             Player.Record("animation " + name + ": " + stateName);
@@ -364,14 +356,7 @@ namespace UnityEngine
 
         public void SetBool(string parameterName, bool value)
         {
-            _bools[parameterName] = value;
             Player.Record("animation " + name + ": " + parameterName + "=" + value);
-        }
-
-        public bool GetBool(string parameterName)
-        {
-            bool value;
-            return _bools.TryGetValue(parameterName, out value) && value;
         }
     }
 

@@ -61,12 +61,7 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            var o = other as Object;
-            if (other != null && o == null && !(other is Object))
-            {
-                return false;
-            }
-            return this == o;
+            return (other == null || other is Object) && this == (Object)other;
         }
 
         public override int GetHashCode()
@@ -108,11 +103,6 @@ namespace UnityEngine
                 return Cloner.Clone(component.gameObject).components[index];
             }
             return original;
-        }
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Instantiate((Object)original);
         }
 
         public static T[] FindObjectsOfType<T>() where T : Component
@@ -482,11 +472,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine)
         {
             coroutines.RemoveAll(c => ReferenceEquals(c.Routine, routine));
-        }
-
-        public void StopAllCoroutines()
-        {
-            coroutines.Clear();
         }
     }
 

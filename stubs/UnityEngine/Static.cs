@@ -92,11 +92,6 @@ namespace UnityEngine
             get { return touchList.Length; }
         }
 
-        public static Touch[] touches
-        {
-            get { return (Touch[])touchList.Clone(); }
-        }
-
         public static Touch GetTouch(int index)
         {
             return touchList[index];
