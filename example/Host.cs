@@ -46,7 +46,7 @@ namespace Phonics.Example
                     output = Look();
                     break;
                 case "tap":
-                    output = Tap(rest);
+                    output = Drag(rest, 0, 0);
                     break;
                 case "drag":
                     output = Drag(string.Join(" ", words.Skip(1).Take(words.Length - 3).ToArray()), Number(words[words.Length - 2]), Number(words[words.Length - 1]));
@@ -104,17 +104,7 @@ namespace Phonics.Example
             return float.Parse(text, CultureInfo.InvariantCulture);
         }
 
-        private string Tap(string path)
-        {
-            var target = Player.Find(path);
-            if (target == null)
-            {
-                return "nothing at " + path;
-            }
-            Touch(ScreenPoint(target), Vector2.zero);
-            return string.Empty;
-        }
-
+        /// <summary> A finger down on the object at PATH, moved by DX,DY (none for a tap), and up. </summary>
         private string Drag(string path, float dx, float dy)
         {
             var target = Player.Find(path);
