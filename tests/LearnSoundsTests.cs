@@ -1,4 +1,5 @@
 using Assets.Scripts;
+using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
 using Application = Assets.Scripts.Application;
@@ -61,6 +62,21 @@ namespace Phonics.Tests
             Assert.DoesNotContain("sound Sounds/a_1", host.Execute("look"));
             Game.Do(host, "drag CubeRegion -80 0", "wait 2");
             Assert.Equal("a_2", Face(host));
+
+            var hand = Player.Find("LearnSoundsPage/CubeHandHint");
+            var shown = 0;
+            for (var i = 0; i < 300; i++)
+            {
+                host.Execute("wait 0.05");
+                if (hand.activeInHierarchy)
+                {
+                    var point = UICamera.mainCamera.WorldToScreenPoint(hand.transform.position);
+                    Assert.InRange(point.x, 0, Screen.width);
+                    Assert.InRange(point.y, 0, Screen.height);
+                    shown++;
+                }
+            }
+            Assert.True(shown > 0);
             Game.NoErrors();
         }
 

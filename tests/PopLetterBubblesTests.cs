@@ -99,6 +99,11 @@ namespace Phonics.Tests
             Assert.Equal(1f, Time.timeScale);
             host.Execute("wait 3");
             Assert.True(Object.FindObjectsOfType<Bubble>().Length > count);
+
+            Game.Do(host, "tap PauseButton", "tap HomeButton", "wait 3", "tap LearnSoundsButton", "wait 6");
+            var look = host.Execute("look");
+            Assert.Contains("sound Sounds/LearnSounds/turnabcblock", look);
+            Assert.DoesNotContain("LearnSoundsPage/Curtain", look);
             Game.NoErrors();
         }
     }

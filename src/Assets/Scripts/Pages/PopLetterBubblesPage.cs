@@ -302,6 +302,10 @@ namespace Assets.Scripts.Pages
             BubbleFactory.Stop();
 
             BubbleFactory.BubblesLayout.gameObject.RemoveAllChild();
+            if (IsGamePaused)
+            {
+                UnpauseGame();
+            }
             
             Application.AppMediaPlayer.StopAllSounds();
             Application.AppMediaPlayer.StopAllSoundEffects();

@@ -2,10 +2,10 @@ using UnityEngine;
 
 namespace Assets.FenvilorLib.Unity3D.HandHint.Swipe
 {
-    /// <summary> A looping swipe from where the hand stands across SwipeOffset, until Stop. </summary>
+    /// <summary> A looping swipe from where the hand stands across SwipeOffset (world units), until Stop. </summary>
     public class SwipeHandHint : HandHintBase
     {
-        public Vector3 SwipeOffset = new Vector3(-200, 0);
+        public Vector3 SwipeOffset = new Vector3(-0.5f, 0);
         private bool _placed;
         private Vector3 _home;
 
