@@ -1,13 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
 using Assets.FenvilorLib.Unity3D.Application;
 using Assets.FenvilorLib.Unity3D.NativePlugins;
-using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.FenvilorLib.Unity3D.Popup;
-using Assets.Scripts.Pages.SelectGame;
 using UnityEngine;
 using UnityEngine.Host;
 
@@ -39,6 +36,10 @@ namespace Phonics.Example
                 return string.Empty;
             }
             var rest = string.Join(" ", words.Skip(1).ToArray());
+            if (DesktopNativePlugin.PromoCodeDialogOpen && new[] { "tap", "drag", "touch", "back" }.Contains(words[0]))
+            {
+                return "the promo-code dialog is open: type code TEXT";
+            }
             string output;
             switch (words[0])
             {
@@ -63,9 +64,6 @@ namespace Phonics.Example
                     Player.PressKey(KeyCode.Escape);
                     Player.Frame(FrameTime);
                     output = string.Empty;
-                    break;
-                case "open":
-                    output = Open(rest);
                     break;
                 case "code":
                     output = DesktopNativePlugin.PromoCodeDialogOpen ? string.Empty : "the promo-code dialog is not open";
@@ -142,28 +140,6 @@ namespace Phonics.Example
             var box2D = target.GetComponent<Collider2D>();
             var world = box != null ? box.bounds.center : (box2D != null ? box2D.bounds.center : target.transform.position);
             return UICamera.mainCamera.WorldToScreenPoint(world);
-        }
-
-        /// <summary> Opens a page straight away; an activity locked in the lite version offers the full version. </summary>
-        private string Open(string name)
-        {
-            var page = Scene.Pages.FirstOrDefault(p => p.name == name);
-            if (page == null)
-            {
-                return "no page " + name;
-            }
-            var button = Scene.GameButtons.FirstOrDefault(b => b.TargetPage == page);
-            var app = (Assets.Scripts.Application)ApplicationBase.Current;
-            if (button != null && !app.IsFullVersion && !button.EnableInLite)
-            {
-                app.ShowFullVersionPromo(ApplicationBase.NavigationController.ActivPage());
-            }
-            else
-            {
-                ApplicationBase.NavigationController.NavitageTo(page);
-            }
-            Wait(0.1f);
-            return string.Empty;
         }
 
         /// <summary> The active page, its pop-ups, the visible widgets, the running animators and what was played since the last look. </summary>

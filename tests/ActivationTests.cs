@@ -23,6 +23,11 @@ namespace Phonics.Tests
             Assert.DoesNotContain("pop-up:", host.Execute("look"));
             Assert.False(ApplicationBase.Options.IsActivated);
             Assert.False(ApplicationBase.Current.IsFullVersion);
+
+            Game.Do(host, "tap Platform1", "tap DoneButton", "wait 6", "tap LearnSoundsButton", "wait 4", "tap HomeButton", "wait 6");
+            var hub = host.Execute("look");
+            Assert.Contains("page: SelectGamePage", hub);
+            Assert.DoesNotContain("device: promo-code dialog", hub);
             Game.NoErrors();
         }
 

@@ -43,7 +43,14 @@ namespace Phonics.Tests
         /// <summary> From the start menu to the hub on its first visit: the activation dialog gets a code it refuses, then the first platform is chosen. </summary>
         public static void ToStrip(Host host)
         {
-            Do(host, "tap PlayButton", "wait 2", "code NOT-A-CODE", "tap OkButton", "wait 2", "tap Platform1", "tap DoneButton", "wait 6");
+            ToHub(host);
+            Do(host, "tap Platform1", "tap DoneButton", "wait 6");
+        }
+
+        /// <summary> From the start menu to the hub, where the activation dialog, asked once a launch, gets a code it refuses. </summary>
+        public static void ToHub(Host host)
+        {
+            Do(host, "tap PlayButton", "wait 2", "code NOT-A-CODE", "tap OkButton", "wait 2");
         }
 
         public static void Do(Host host, params string[] commands)

@@ -43,7 +43,8 @@ namespace Phonics.Tests
             Game.NoErrors();
 
             host = Game.Restart();
-            Game.Do(host, "tap PlayButton", "wait 8", "tap LearnSoundsButton", "wait 4", "drag CubeRegion -150 0", "wait 2");
+            Game.ToHub(host);
+            Game.Do(host, "wait 6", "tap LearnSoundsButton", "wait 4", "drag CubeRegion -150 0", "wait 2");
             Assert.Equal("b_1", Face(host));
             Assert.Contains("markedStar", host.Execute("look"));
             Game.NoErrors();

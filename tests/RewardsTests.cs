@@ -22,7 +22,8 @@ namespace Phonics.Tests
             Application.AppOptions.Rewards_Decorations = "[{\"id\":\"1\",\"decorations\":[" + string.Join(",", activities.Select(a =>
                 "{\"id\":\"" + ids[a - 1] + "\",\"attachedPosition\":[" + (a * 40 - 200) + ",0],\"depth\":" + (a + 3) + ",\"activityId\":\"" + a + "\"}").ToArray()) + "]}]";
             var host = Game.Restart();
-            Game.Do(host, "tap PlayButton", "wait 8");
+            Game.ToHub(host);
+            Game.Do(host, "wait 6");
             return host;
         }
 
@@ -67,7 +68,8 @@ namespace Phonics.Tests
             Assert.True(Player.Find("LearnSoundsButton/Checkmark").activeSelf);
 
             host = Game.Restart();
-            Game.Do(host, "tap PlayButton", "wait 8");
+            Game.ToHub(host);
+            Game.Do(host, "wait 6");
             Assert.True(Player.Find("LearnSoundsButton/Checkmark").activeSelf);
             var attached = RewardsDataManager.Instance.CurrentPlatform.AttachedDecorations.Single();
             Assert.Equal("1", attached.ActivityId);

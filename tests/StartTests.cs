@@ -45,7 +45,7 @@ namespace Phonics.Tests
             Assert.False(Player.Find("SelectPlatformMenu").activeInHierarchy);
 
             host = Game.Restart();
-            Game.Do(host, "tap PlayButton", "wait 2");
+            Game.ToHub(host);
             Assert.True(Player.Find("StripGamesButtons").activeInHierarchy);
             Game.NoErrors();
         }

@@ -2,10 +2,11 @@ using System.Collections.Generic;
 
 namespace Assets.FenvilorLib.Unity3D.Popup
 {
-    /// <summary> Shows the first of its helpers that needs showing; the others unload. </summary>
+    /// <summary> Shows the first of its helpers that needs showing, at most once a launch; the others unload. </summary>
     public class NotifyManager
     {
         private readonly List<NotifyHelperBase> _helpers;
+        private bool _shown;
 
         public NotifyManager(params NotifyHelperBase[] helpers)
         {
@@ -19,9 +20,10 @@ namespace Assets.FenvilorLib.Unity3D.Popup
             foreach (var helper in _helpers)
             {
                 helper.Init();
-                if (!PopUpIsShowing && helper.NeedShowPopUp && helper.ShowPopUp())
+                if (!_shown && !PopUpIsShowing && helper.NeedShowPopUp && helper.ShowPopUp())
                 {
                     PopUpIsShowing = true;
+                    _shown = true;
                 }
                 else
                 {
