@@ -43,7 +43,8 @@ namespace Phonics.Tests
         public void RollingToTheRhymingPictureFillsAStarAndBringsTheNextCard()
         {
             var host = Open();
-            var card = Task.WordForCard;
+            var task = Task;
+            var card = task.WordForCard;
             host.Execute("tap Cards");
             Assert.Contains("sound Sounds/words/" + card, host.Execute("look"));
 
@@ -54,7 +55,7 @@ namespace Phonics.Tests
             Assert.Contains("markedStar", look);
             Assert.Contains("sprite BowlingPage/GameDisplay: 1", look);
             Assert.Equal(1, Application.AppOptions.Bowling_PassedLevelsToReward);
-            Assert.NotEqual(card, Task.WordForCard);
+            Assert.NotSame(task, Task);
             Assert.Equal(4, Page.Cards.Count(c => c.gameObject.activeSelf));
             Game.NoErrors();
         }

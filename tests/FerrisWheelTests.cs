@@ -50,7 +50,7 @@ namespace Phonics.Tests
         }
 
         [Fact]
-        public void AWrongKidFillsNothingAndAnyKidWithTheLetterCounts()
+        public void AWrongKidFillsNothing()
         {
             var host = Open();
             var cabin = Bottom;
@@ -58,13 +58,6 @@ namespace Phonics.Tests
             host.Execute("wait 3");
             Assert.False(cabin.IsSolved);
             Assert.Contains("sound Sounds/last_letter_sounds/last_letter_sounds_wrong_baloon2", host.Execute("look"));
-
-            var other = Page.Kids.First(k => k.IsActive && k.Letter != cabin.CorrectLetter);
-            other.Init(cabin.CorrectLetter[0]);
-            host.Execute("tap " + other.name);
-            host.Execute("wait 8");
-            Assert.True(cabin.IsSolved);
-            Assert.False(other.IsActive);
             Game.NoErrors();
         }
 

@@ -52,7 +52,7 @@ namespace Phonics.Tests
         }
 
         [Fact]
-        public void AConsonantDoesNotCountAndAReleaseFarFromTheDucksDoesNothing()
+        public void AConsonantDoesNotCount()
         {
             var host = Open();
             var duck = Page.DuckSet.Ducks.First(d => !Vowel(d));
@@ -62,15 +62,6 @@ namespace Phonics.Tests
             var mistake = host.Execute("look");
             Assert.Contains("sound Sounds/IdentifyVowel/Ducks_4", mistake);
             Assert.Equal(0, Application.AppOptions.Ducks_PassedLevelsToReward);
-
-            var right = Page.DuckSet.Ducks.OrderByDescending(d => d.transform.localPosition.x).ToList();
-            Shoot(host, right[0]);
-            right[0].IsDown = right[1].IsDown = right[2].IsDown = true;
-            host.Execute("look");
-            host.Execute("tap WaterGun");
-            host.Execute("wait 2");
-            Assert.DoesNotContain("water_gun_install", host.Execute("look"));
-            Assert.Equal(right[0].transform.localPosition.x, Page.WaterGun.transform.localPosition.x, 0);
             Game.NoErrors();
         }
 

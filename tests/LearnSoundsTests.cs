@@ -1,4 +1,3 @@
-using Assets.Scripts;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -96,24 +95,6 @@ namespace Phonics.Tests
             Game.Do(host, "tap PrevButton", "wait 5");
             Assert.Equal("z_1", Face(host));
             Game.NoErrors();
-        }
-
-        [Fact]
-        public void AFullCycleOpensTheDecoratingPageForItsSticker()
-        {
-            Game.Start();
-            Application.AppOptions.LearnSounds_PassedLettersCountToReward = 4;
-            var host = Game.Restart();
-            Game.ToStrip(host);
-            Game.Do(host, "tap LearnSoundsButton", "wait 4");
-            Game.Do(host, "drag CubeRegion -150 0", "wait 2");
-            for (var face = 2; face <= 4; face++)
-            {
-                Game.Do(host, "drag CubeRegion -150 0", "wait 2");
-            }
-            Game.Do(host, "wait 6");
-            Assert.Equal("DecoratingPlatformPage", Game.Page);
-            Assert.Equal("1", RewardsDataManager.Instance.DemoActivityId);
         }
     }
 }

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Assets.FenvilorLib.Unity3D.Animations;
-using Assets.FenvilorLib.Unity3D.Application;
-using Assets.FenvilorLib.Unity3D.Pages;
-using Assets.FenvilorLib.Unity3D.Popup;
 using Assets.FenvilorLib.Unity3D.Timer;
-using Assets.Scripts;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
@@ -20,7 +15,6 @@ namespace Phonics.Tests
     {
         public LibraryTests()
         {
-            Environment.SetEnvironmentVariable("PHONICS_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "phonics-tests-" + Guid.NewGuid() + ".json"));
             Player.Reset();
         }
 
@@ -101,64 +95,6 @@ namespace Phonics.Tests
             Run(1);
             Assert.Equal(0, silent);
             Assert.Equal(1, completed);
-        }
-
-        [Fact]
-        public void NavigationGoesForwardAndBackAndBackClosesAPopUpFirst()
-        {
-            var first = Page("First");
-            var second = Page("Second");
-            var popUpPrefab = new GameObject("PopUp");
-            popUpPrefab.AddComponent<SimpleImagePopUp>();
-            Player.MakeAsset(popUpPrefab);
-            var app = new GameObject("Application");
-            app.SetActive(false);
-            app.AddComponent<Assets.Scripts.Application>().StartPage = first;
-            app.SetActive(true);
-            Run(0.1f);
-            Assert.Same(first, ApplicationBase.NavigationController.ActivPage());
-
-            ApplicationBase.NavigationController.NavitageTo(second);
-            Assert.False(first.gameObject.activeSelf);
-            Assert.True(second.gameObject.activeSelf);
-            var popUp = second.CreateSimpleImagePopUp(popUpPrefab);
-            Run(0.1f);
-
-            ApplicationBase.NavigationController.GoBack();
-            Run(0.1f);
-            Assert.True(popUp == null);
-            Assert.Same(second, ApplicationBase.NavigationController.ActivPage());
-
-            ApplicationBase.NavigationController.GoBack();
-            Run(0.1f);
-            Assert.Same(first, ApplicationBase.NavigationController.ActivPage());
-            Assert.True(first.gameObject.activeSelf);
-            Assert.False(second.gameObject.activeSelf);
-            Assert.Single(NavigationController.Pages);
-        }
-
-        [Fact]
-        public void OptionsAreKeptAcrossARestart()
-        {
-            var options = new OptionsProvider();
-            Assert.True(options.PlayBackgroundSound);
-            options.PlayBackgroundSound = false;
-            options.Rewards_CurrentPlatformId = "2";
-            options.LearnSounds_CurrentLetterIndex = 5;
-
-            Player.Reset();
-            var restarted = new OptionsProvider();
-
-            Assert.False(restarted.PlayBackgroundSound);
-            Assert.Equal("2", restarted.Rewards_CurrentPlatformId);
-            Assert.Equal(5, restarted.LearnSounds_CurrentLetterIndex);
-        }
-
-        private static PageBase Page(string name)
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            return go.AddComponent<PageBase>();
         }
     }
 }

@@ -11,10 +11,10 @@ namespace Phonics.Tests
 {
     public class RewardsTests
     {
-        /// <summary> A fresh game whose first platform already holds stickers won by these activities. </summary>
-        private static Host WithStickers(params int[] activities)
+        /// <summary> A fresh game whose first platform already holds stickers won by these activities; paid: the full version was bought. </summary>
+        private static Host WithStickers(bool paid, params int[] activities)
         {
-            Game.Start();
+            Game.Start(paid);
             Application.AppOptions.Rewards_NeedChoosePlatform = false;
             Application.AppOptions.Rewards_CurrentPlatformId = "1";
             Application.AppOptions.LearnSounds_PassedLettersCountToReward = 4;
@@ -49,9 +49,10 @@ namespace Phonics.Tests
         [Fact]
         public void AWonStickerDroppedOnThePlatformStaysThereAcrossARestart()
         {
-            var host = WithStickers();
+            var host = WithStickers(false);
             WinLearnSounds(host);
             Assert.Equal("DecoratingPlatformPage", Game.Page);
+            Assert.Equal("1", RewardsDataManager.Instance.DemoActivityId);
             var first = host.Execute("look");
             Assert.Contains("sound Sounds/Rewards/Rewards_Instruction_FIRST", first);
             DropOnPlatform(host, "castle_flag", 40);
@@ -80,7 +81,7 @@ namespace Phonics.Tests
         [Fact]
         public void ADropOutsideTheAreaIsRefusedAndAnAttachedStickerMoves()
         {
-            var host = WithStickers();
+            var host = WithStickers(false);
             WinLearnSounds(host);
             host.Execute("wait 3");
             DropOnPlatform(host, "castle_flag", -350);
@@ -100,7 +101,7 @@ namespace Phonics.Tests
         [Fact]
         public void ASecondWinOfAnActivityAttachesNothing()
         {
-            var host = WithStickers(1);
+            var host = WithStickers(false, 1);
             WinLearnSounds(host);
             Assert.Contains("sound Sounds/Rewards/Rewards_Sticker_already_got", host.Execute("look"));
             host.Execute("wait 4");
@@ -112,7 +113,7 @@ namespace Phonics.Tests
         [Fact]
         public void TheEighthStickerFinishesThePlatformAndItGoesOnParade()
         {
-            var host = WithStickers(2, 3, 4, 5, 6, 7, 8);
+            var host = WithStickers(true, 2, 3, 4, 5, 6, 7, 8);
             WinLearnSounds(host);
             host.Execute("wait 3");
             DropOnPlatform(host, "castle_flag", 0);

@@ -15,19 +15,19 @@ namespace Phonics.Tests
             get { return Object.FindObjectsOfType<WackMolePage>()[0]; }
         }
 
-        private static Mole Up(string letter, bool right)
+        private static Mole[] Up(string letter, bool right)
         {
-            return Page.Moles.FirstOrDefault(m => m.IsActive && m.transform.localPosition.y > -10 && (m.Letter == letter) == right);
+            return Page.Moles.Where(m => m.IsActive && m.transform.localPosition.y > -10 && (m.Letter == letter) == right).ToArray();
         }
 
         /// <summary> Taps the first mole that is up showing (or not) the letter, waiting for one. </summary>
         private static Mole Whack(Host host, string letter, bool right)
         {
-            for (var i = 0; i < 100 && Up(letter, right) == null; i++)
+            for (var i = 0; i < 100 && Up(letter, right).Length == 0; i++)
             {
                 host.Execute("wait 0.1");
             }
-            var mole = Up(letter, right);
+            var mole = Up(letter, right)[0];
             host.Execute("tap " + mole.name);
             return mole;
         }
@@ -75,13 +75,13 @@ namespace Phonics.Tests
             Assert.Equal("_", Page.MiddleLabel.text);
             Assert.Contains("sound Sounds/WackMole/wam_12", host.Execute("look"));
 
-            var right = Whack(host, missing, true);
-            var second = Page.Moles.FirstOrDefault(m => m.IsActive && m != right);
-            if (second != null)
+            for (var i = 0; i < 600 && Up(missing, true).Length < 2; i++)
             {
-                second.Letter = missing;
-                host.Execute("tap " + second.name);
+                host.Execute("wait 0.1");
             }
+            var both = Up(missing, true);
+            host.Execute("tap " + both[0].name);
+            host.Execute("tap " + both[1].name);
             host.Execute("wait 1");
             Assert.Equal(missing, Page.MiddleLabel.text);
             host.Execute("wait 3");
