@@ -15,21 +15,25 @@ namespace Phonics.Tests
             get { return Object.FindObjectsOfType<WackMolePage>()[0]; }
         }
 
-        private static Mole[] Up(string letter, bool right)
+        /// <summary> The moles up showing (or not) the letter, waiting up to tries tenths of a second until there are count of them. </summary>
+        private static Mole[] Up(Host host, string letter, bool right, int count, int tries)
         {
-            return Page.Moles.Where(m => m.IsActive && m.transform.localPosition.y > -10 && (m.Letter == letter) == right).ToArray();
-        }
-
-        /// <summary> Taps the first mole that is up showing (or not) the letter, waiting for one. </summary>
-        private static Mole Whack(Host host, string letter, bool right)
-        {
-            for (var i = 0; i < 100 && Up(letter, right).Length == 0; i++)
+            for (var i = 0; i < tries && Page.Moles.Count(m => Showing(m, letter, right)) < count; i++)
             {
                 host.Execute("wait 0.1");
             }
-            var mole = Up(letter, right)[0];
-            host.Execute("tap " + mole.name);
-            return mole;
+            return Page.Moles.Where(m => Showing(m, letter, right)).ToArray();
+        }
+
+        private static bool Showing(Mole mole, string letter, bool right)
+        {
+            return mole.IsActive && mole.transform.localPosition.y > -10 && (mole.Letter == letter) == right;
+        }
+
+        /// <summary> Taps the first mole that is up showing (or not) the letter, waiting for one. </summary>
+        private static void Whack(Host host, string letter, bool right)
+        {
+            host.Execute("tap " + Up(host, letter, right, 1, 100)[0].name);
         }
 
         private static Host Open(out string vowel)
@@ -71,15 +75,11 @@ namespace Phonics.Tests
             var look = host.Execute("look");
             var missing = look.Substring(look.IndexOf("sound Sounds/words/") + 19 + Page.PrefixLabel.text.Length, 1);
 
-            var wrong = Whack(host, missing, false);
+            Whack(host, missing, false);
             Assert.Equal("_", Page.MiddleLabel.text);
             Assert.Contains("sound Sounds/WackMole/wam_12", host.Execute("look"));
 
-            for (var i = 0; i < 600 && Up(missing, true).Length < 2; i++)
-            {
-                host.Execute("wait 0.1");
-            }
-            var both = Up(missing, true);
+            var both = Up(host, missing, true, 2, 600);
             host.Execute("tap " + both[0].name);
             host.Execute("tap " + both[1].name);
             host.Execute("wait 1");
