@@ -50,9 +50,19 @@ namespace Phonics.Example
                     output = Drag(rest, 0, 0);
                     break;
                 case "drag":
+                    if (words.Length < 4)
+                    {
+                        output = "drag takes PATH DX DY";
+                        break;
+                    }
                     output = Drag(string.Join(" ", words.Skip(1).Take(words.Length - 3).ToArray()), Number(words[words.Length - 2]), Number(words[words.Length - 1]));
                     break;
                 case "touch":
+                    if (words.Length < 3)
+                    {
+                        output = "touch takes X Y";
+                        break;
+                    }
                     Touch(new Vector2(Number(words[1]), Number(words[2])), Vector2.zero);
                     output = string.Empty;
                     break;

@@ -75,6 +75,7 @@ namespace Phonics.Tests
             host.Execute("wait 1");
             Assert.False(Page.Pieces[0].IsSnapped);
             Assert.Equal(Page.Pieces[0].TargetPosition.x + 420, Page.Pieces[0].transform.localPosition.x, 0);
+            Assert.Contains("NextButton", host.Execute("look"));
             Game.NoErrors();
         }
 

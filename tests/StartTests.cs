@@ -14,6 +14,7 @@ namespace Phonics.Tests
             var host = Game.Start();
             Assert.Equal("StartMenuPage", Game.Page);
             Assert.True(Game.Playing("music/background_music"));
+            Assert.Equal("touch takes X Y", host.Execute("touch 5"));
             Assert.Contains("sound_on_normal", host.Execute("look"));
 
             host.Execute("tap MusicButton");

@@ -275,14 +275,41 @@ namespace UnityEngine
         public int width { get; set; }
 
         public int height { get; set; }
+
+        public FilterMode filterMode { get; set; }
     }
 
     public sealed class Texture2D : Texture
     {
+        private Color32[] _pixels;
+
         public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height)
+        {
+            this.format = format;
+        }
+
+        public TextureFormat format { get; private set; }
+
+        /// <summary> The pixels set on it; a placeholder image is blank. </summary>
+        public Color32[] GetPixels32()
+        {
+            return _pixels ?? new Color32[width * height];
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            _pixels = (Color32[])colors.Clone();
+        }
+
+        /// <summary> Uploads to the graphics card in Unity; nothing is drawn here. </summary>
+        public void Apply()
+        {
         }
     }
 

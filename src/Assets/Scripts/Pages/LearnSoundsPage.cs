@@ -439,7 +439,7 @@ namespace Assets.Scripts.Pages
 				{
 					soundName = soundName + "_US";
 				}
-                _lastSoundedItem = soundName;
+                _lastSoundedItem = visibleFace.Name;
                 
                 Application.AppMediaPlayer.PlaySound(soundName);
                 return Application.AppMediaPlayer.GetSoundDuration(soundName);

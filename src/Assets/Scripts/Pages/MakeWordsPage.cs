@@ -138,6 +138,7 @@ namespace Assets.Scripts.Pages
 
             if (activePointer.Action == PointerActionEnum.Up)
             {
+                ShowNextPrevButtons();
                 _activePiece = null;
                 return;
             }

@@ -95,7 +95,10 @@ namespace Assets.Scripts.Pages
             button.NormalSpriteName = "button_pause_normal";
             button.PressedSpriteName = "button_pause_pressed";
             button.TargetUiSprite.spriteName = "button_pause_normal";
-            Application.AppMediaPlayer.PlaySoundEffect(BottleDrainSoundFile, false, true, 0.6f);
+            if (EnablePopLetterBubbles)
+            {
+                Application.AppMediaPlayer.PlaySoundEffect(BottleDrainSoundFile, false, true, 0.6f);
+            }
         }
 
         private void PauseGame()

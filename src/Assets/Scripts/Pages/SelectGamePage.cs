@@ -32,7 +32,7 @@ namespace Assets.Scripts.Pages
 
             SelectPlatformMenu.StartHide += () =>
                                                 {
-                                                    ShowStripMenu();
+                                                    StripGamesButtons.gameObject.SetActive(true);
                                                     ShowCheckmarksAndHighlightButton(false);
                                                     RewardsDataManager.Instance.DemoCheckmarkId = null;
                                                 };

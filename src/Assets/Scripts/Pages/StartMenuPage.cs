@@ -77,6 +77,8 @@ namespace Assets.Scripts.Pages
             simplePopUp.YesButton.Click += (o, eventArgs) =>
             {
                 new NativePluginFactory().GetNativePlugin().ShowOtherApp((AppData.GetFreeVersionId("reading")));
+                ResourcesWrapper.UnloadAsset(yesTexture.mainTexture);
+                ResourcesWrapper.UnloadAsset(cancelTexture.mainTexture);
                 ApplicationBase.NavigationController.GoBack();
             };
             simplePopUp.CancelCrossButton.Click += (sender, args) =>

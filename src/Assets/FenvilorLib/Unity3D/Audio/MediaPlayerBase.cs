@@ -164,7 +164,7 @@ namespace Assets.FenvilorLib.Unity3D.Audio
                 playing = new List<AudioSource>();
                 _effects[name] = playing;
             }
-            var source = !allowDuplicate && playing.Count > 0 ? playing[0] : NewSource(name);
+            var source = !allowDuplicate && playing.Count > 0 ? playing[0] : playing.FirstOrDefault(s => !s.isPlaying) ?? NewSource(name);
             if (!playing.Contains(source))
             {
                 playing.Add(source);

@@ -19,7 +19,7 @@ namespace Assets.FenvilorLib.Unity3D.MoreGames
             foreach (var app in AppData.GetAllApps().Where(a => a.ShortName != CurrentApp))
             {
                 var id = AppData.GetFreeVersionId(app.ShortName);
-                if (!showAll && plugin.IsAppInstalled(id))
+                if (!showAll && (plugin.IsAppInstalled(id) || plugin.IsAppInstalled(AppData.GetFullVersionId(app.ShortName))))
                 {
                     continue;
                 }

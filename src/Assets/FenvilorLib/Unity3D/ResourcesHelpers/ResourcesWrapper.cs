@@ -26,8 +26,11 @@ namespace Assets.FenvilorLib.Unity3D.ResourcesHelpers
         {
             var extension = Path.GetExtension(path);
             var image = Resources.Load<Texture2D>(extension.Length > 0 ? path.Substring(0, path.Length - extension.Length) : path);
-            var texture = new Texture2D(image.width, image.height);
+            var texture = new Texture2D(image.width, image.height, format, false);
             texture.name = image.name;
+            texture.filterMode = filterMode;
+            texture.SetPixels32(image.GetPixels32());
+            texture.Apply();
             Created.Add(texture);
             return texture;
         }

@@ -44,6 +44,7 @@ namespace Assets.Scripts.Pages.MakeWords
 
         public void OpenAnimation(Action callback)
         {
+            _isClosed = false;
             Application.AppMediaPlayer.PlaySoundEffect("first_letter_sound/first_letter_sound_curtain_raise_CORRECTED2");
             Animate(OpenedYPosition, callback, false);
         }

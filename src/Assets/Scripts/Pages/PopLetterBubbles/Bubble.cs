@@ -126,7 +126,7 @@ namespace Assets.Scripts.Pages.PopLetterBubbles
 
             var pos = BubbleLayout.localPosition;
             var directionAcc = XAcceleration * (pos.x < StartPosition.x ? -1 : 1);
-            var speedAccelerationX = _resultSpeed.x + _timerAfterCollision > 0 ? 0 : directionAcc * deltaTime;
+            var speedAccelerationX = _resultSpeed.x + (_timerAfterCollision > 0 ? 0 : directionAcc * deltaTime);
             var positionX = (float) (_resultSpeed.x * deltaTime + directionAcc * deltaTime * deltaTime * 0.5);
 
             var nextPosition = new Vector3(pos.x +  positionX, pos.y + deltaSpeedY);

@@ -916,7 +916,7 @@ namespace Assets.Scripts.Pages
                         curentSound += "_US";
                     }
 
-                    _lastSoundedItem = curentSound;
+                    _lastSoundedItem = visibleFace.Name;
 
                     Application.AppMediaPlayer.PlaySound(curentSound, true);
                 }

@@ -62,7 +62,7 @@ namespace Assets.FenvilorLib.Unity3D.HandHint.Drag
 
         public override void Stop()
         {
-            var wasAnimating = IsAnimating;
+            var wasAnimating = IsAnimating || _released && gameObject.activeSelf;
             base.Stop();
             if (wasAnimating && Stopped != null)
             {
