@@ -289,12 +289,10 @@ namespace UnityEngine
             this.height = height;
         }
 
+        /// <summary> The format and mipmaps only matter to the graphics card. </summary>
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height)
         {
-            this.format = format;
         }
-
-        public TextureFormat format { get; private set; }
 
         /// <summary> The pixels set on it; a placeholder image is blank. </summary>
         public Color32[] GetPixels32()
