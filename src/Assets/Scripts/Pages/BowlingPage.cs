@@ -216,11 +216,11 @@ namespace Assets.Scripts.Pages
         {
             if (pointer.Action == PointerActionEnum.Up)
             {
-                var endPointScreenPoint = UICamera.mainCamera.ScreenToWorldPoint(pointer.Position);
-                var startPointScreenPoint = UICamera.mainCamera.ScreenToWorldPoint(StartManipulationPosition);
-                if (CardsBoxCollider.bounds.Contains(endPointScreenPoint))
+                var endWorldPoint = UICamera.mainCamera.ScreenToWorldPoint(pointer.Position);
+                var startWorldPoint = UICamera.mainCamera.ScreenToWorldPoint(StartManipulationPosition);
+                if (CardsBoxCollider.bounds.Contains(endWorldPoint))
                 {
-                    if (CardsBoxCollider.bounds.Contains(startPointScreenPoint))
+                    if (CardsBoxCollider.bounds.Contains(startWorldPoint))
                     {
                         CurrentCard.Voice();
                         ActivePointerId = null;
@@ -235,10 +235,10 @@ namespace Assets.Scripts.Pages
         {
             if (pointer.Action == PointerActionEnum.Up)
             {
-                var startPointScreenPoint = UICamera.mainCamera.ScreenToWorldPoint(StartManipulationPosition);
-                var endPointScreenPoint = UICamera.mainCamera.ScreenToWorldPoint(pointer.Position);
+                var startWorldPoint = UICamera.mainCamera.ScreenToWorldPoint(StartManipulationPosition);
+                var endWorldPoint = UICamera.mainCamera.ScreenToWorldPoint(pointer.Position);
                 var answer =
-                    Answers.FirstOrDefault(a => a.ContainsPoint(endPointScreenPoint) && a.ContainsPoint(startPointScreenPoint));
+                    Answers.FirstOrDefault(a => a.ContainsPoint(endWorldPoint) && a.ContainsPoint(startWorldPoint));
                 if (answer != null)
                 {
                     answer.VoiceAnswer();

@@ -148,15 +148,15 @@ namespace Assets.Scripts.Pages
                 3,
                 () =>
                 {
-                    var jabberAnswer = AnswersManager.RightSticker;
+                    var rightSticker = AnswersManager.RightSticker;
 
-                    jabberAnswer.Depth = 10;
+                    rightSticker.Depth = 10;
 
                     DragStickerHandHint.Init(
-                        jabberAnswer.transform.position,
+                        rightSticker.transform.position,
                         Vector2.zero,
                         TimeSpan.FromSeconds(2),
-                        jabberAnswer.gameObject.transform,
+                        rightSticker.gameObject.transform,
                         true,
                         TimeSpan.FromSeconds(0.5),
                         false);
@@ -168,8 +168,8 @@ namespace Assets.Scripts.Pages
 
                     DragStickerHandHint.Stopped = () =>
                     {
-                        if (jabberAnswer != ActivAnswer && jabberAnswer != null)
-                            jabberAnswer.MoveToStartAnimation(needRotate: false);
+                        if (rightSticker != ActivAnswer && rightSticker != null)
+                            rightSticker.MoveToStartAnimation(needRotate: false);
                     };
 
                     return TimeSpan.FromSeconds(2);

@@ -82,9 +82,8 @@ namespace Assets.Scripts.Pages
             _angleStoryboard = gameObject.AddComponent<Storyboard>();
 
             var cubeTransform = Table.transform;
-            var rotateAngle = cubeTransform.localEulerAngles.y;
-            var fromAngle = rotateAngle;
-            var toAngle = NormalizeAngle(rotateAngle, 90);
+            var fromAngle = cubeTransform.localEulerAngles.y;
+            var toAngle = NormalizeAngle(fromAngle, 90);
 
             var duration = TimeSpan.FromMilliseconds(RotationSpeed * Mathf.Abs(toAngle - fromAngle));
 
@@ -131,17 +130,15 @@ namespace Assets.Scripts.Pages
             _angleStoryboard = gameObject.AddComponent<Storyboard>();
 
             var cubeTransform = Table.transform;
-            var rotateAngle = cubeTransform.localEulerAngles.y;
-            var fromAngle = rotateAngle;
-            var toAngle = targetAngle;
+            var fromAngle = cubeTransform.localEulerAngles.y;
 
-            var duration = TimeSpan.FromMilliseconds(RotationSpeed * Mathf.Abs(toAngle - fromAngle));
+            var duration = TimeSpan.FromMilliseconds(RotationSpeed * Mathf.Abs(targetAngle - fromAngle));
 
             var animation = new DoubleAnimation
             {
                 Duration = duration,
                 From = fromAngle,
-                To = toAngle
+                To = targetAngle
             };
 
             animation.Tick += delegate (object angle)
@@ -319,33 +316,33 @@ namespace Assets.Scripts.Pages
 
             DestroyMoveUpDownAnimations();
 
-            var leftSizeAnimation = new Vector3Animation
+            var tableDownAnimation = new Vector3Animation
             {
                 Duration = TimeSpan.FromSeconds(0.75),
                 From = initPosTop,
                 To = hidePosTop
             };
 
-            leftSizeAnimation.Tick += delegate(object value)
+            tableDownAnimation.Tick += delegate(object value)
             {
                 Table.transform.position = (Vector3)value;
             };
 
-            var rightSizeAnimation = new Vector3Animation
+            var standDownAnimation = new Vector3Animation
             {
                 Duration = TimeSpan.FromSeconds(0.75),
                 From = initPosBottom,
                 To = hidePosBottom
             };
 
-            rightSizeAnimation.Tick += delegate(object value)
+            standDownAnimation.Tick += delegate(object value)
             {
                 Stand.localPosition = (Vector3)value;
             };
 
             _moveDownStoryboard = gameObject.AddComponent<Storyboard>();
-            _moveDownStoryboard.Children.Add(leftSizeAnimation);
-            _moveDownStoryboard.Children.Add(rightSizeAnimation);
+            _moveDownStoryboard.Children.Add(tableDownAnimation);
+            _moveDownStoryboard.Children.Add(standDownAnimation);
             _moveDownStoryboard.Completed += delegate
             {
                 if (onMovedDown != null)
@@ -356,7 +353,7 @@ namespace Assets.Scripts.Pages
             };
             _moveDownStoryboard.Begin();
 
-            var leftSizeAnimation2 = new Vector3Animation
+            var tableUpAnimation = new Vector3Animation
             {
                 BeginTime = TimeSpan.FromSeconds(-0.75),
                 Duration = TimeSpan.FromSeconds(0.75),
@@ -364,12 +361,12 @@ namespace Assets.Scripts.Pages
                 To = initPosTop
             };
 
-            leftSizeAnimation2.Tick += delegate(object value)
+            tableUpAnimation.Tick += delegate(object value)
             {
                 Table.transform.position = (Vector3)value;
             };
 
-            var rightSizeAnimation2 = new Vector3Animation
+            var standUpAnimation = new Vector3Animation
             {
                 BeginTime = TimeSpan.FromSeconds(-0.75),
                 Duration = TimeSpan.FromSeconds(0.75),
@@ -377,7 +374,7 @@ namespace Assets.Scripts.Pages
                 To = initPosBottom
             };
 
-            rightSizeAnimation2.Tick += delegate(object value)
+            standUpAnimation.Tick += delegate(object value)
             {
                 Stand.localPosition = (Vector3)value;
             };
@@ -390,8 +387,8 @@ namespace Assets.Scripts.Pages
                 }
             };
 
-            _moveUpStoryboard.Children.Add(leftSizeAnimation2);
-            _moveUpStoryboard.Children.Add(rightSizeAnimation2);
+            _moveUpStoryboard.Children.Add(tableUpAnimation);
+            _moveUpStoryboard.Children.Add(standUpAnimation);
         }
 
         /// <summary>

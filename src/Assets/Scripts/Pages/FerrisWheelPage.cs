@@ -119,7 +119,7 @@ namespace Assets.Scripts.Pages
 			_hintTimer.Tick += (sender, args) =>
 			{
 				PlayIntro(true);
-				var kid = Kids.First(kid1 => kid1.IsActive && kid1.Letter == _downCabin.CorrectLetter);
+				var kid = Kids.First(candidate => candidate.IsActive && candidate.Letter == _downCabin.CorrectLetter);
 				var kidIsLeft = (kid.transform.position.x < 0);
 				if (!_handHintShowedOnce)
 				{

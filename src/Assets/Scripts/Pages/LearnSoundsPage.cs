@@ -66,7 +66,7 @@ namespace Assets.Scripts.Pages
             RotationCoeff = 700;
         }
 
-        #region Weird page
+        #region Task
         public override void NextTask()
         {
             CurrentLetterIndex++;
@@ -181,7 +181,7 @@ namespace Assets.Scripts.Pages
 
         private void Calculate3DCameraFieldOfView()
         {
-            float camAspectRatio = (float)Screen.width / (float)Screen.height;
+            float camAspectRatio = (float)Screen.width / Screen.height;
             Cube3D.Camera.fieldOfView = (70 / camAspectRatio) + 8;
         }
 
@@ -272,7 +272,7 @@ namespace Assets.Scripts.Pages
 
             if (Cube3D.AnimationRan) return;
 
-            #region MyRegion
+            #region Cube rotation
             if (_activPointerIndex == null)
             {
                 var firstDownPointer = points.FirstOrDefault(p => p.Action == PointerActionEnum.Down);

@@ -34,13 +34,13 @@ namespace Assets.Scripts.Pages
         public List<int> ThreePiecesTypes = new List<int> { 7, 6, 4 };
 
         [NonSerialized]
-        public List<int> ForePiecesTypes = new List<int> { 1, 2, 3, 5 };
+        public List<int> FourPiecesTypes = new List<int> { 1, 2, 3, 5 };
 
         [NonSerialized]
         public List<float> ThreePlacesXPosition = new List<float> { -360, 0, 356 };
 
         [NonSerialized]
-        public List<float> ForePlacesXPosition = new List<float> { -501, -144, 173, 491 };
+        public List<float> FourPlacesXPosition = new List<float> { -501, -144, 173, 491 };
 
         private readonly List<Color> _piecesColors = new List<Color>
         {
@@ -56,7 +56,7 @@ namespace Assets.Scripts.Pages
             new Color32 (0xFF, 0x6F, 0x00, 0xFF)
         };
 
-        private readonly List<Vector3> _startPossitions = new List<Vector3>
+        private readonly List<Vector3> _startPositions = new List<Vector3>
         {
             new Vector3 (-0.84f, 0, 0),
             new Vector3 (0.0f, 0.0f, 0),
@@ -68,8 +68,8 @@ namespace Assets.Scripts.Pages
 
         public float PlacesYPosition = -278;
 
-        private Vector2 _drugAndDropDelta;
-        private int _indefOfActiveTouch;
+        private Vector2 _dragAndDropDelta;
+        private int _indexOfActiveTouch;
         private int _indexCurrentWord;
         private List<string> _allWords = new List<string>();
         private OptionsProvider _options;
@@ -121,8 +121,8 @@ namespace Assets.Scripts.Pages
                     {
                         HideNextPrevButtons();
                         _activePiece = _lastActivePiece = downedPiece;
-                        _indefOfActiveTouch = pointer.Id;
-                        _drugAndDropDelta = (Vector2)downedPiece.transform.localPosition - touchPosition;
+                        _indexOfActiveTouch = pointer.Id;
+                        _dragAndDropDelta = (Vector2)downedPiece.transform.localPosition - touchPosition;
                         UpPiece(_activePiece);
                     }
                 }
@@ -130,7 +130,7 @@ namespace Assets.Scripts.Pages
                 return;
             }
 
-            Pointer activePointer = pointers.FirstOrDefault(p => p.Id == _indefOfActiveTouch);
+            Pointer activePointer = pointers.FirstOrDefault(p => p.Id == _indexOfActiveTouch);
             if (activePointer == null)
             {
                 throw new ArgumentNullException("activePointer", "Active pointer is null.");
@@ -143,7 +143,7 @@ namespace Assets.Scripts.Pages
                 return;
             }
 
-            _activePiece.MoveTo(GetScaledCentredPosition(activePointer) + _drugAndDropDelta, _scaleCoeff);
+            _activePiece.MoveTo(GetScaledCentredPosition(activePointer) + _dragAndDropDelta, _scaleCoeff);
             if (_activePiece.IsNearly(_activePiece.TargetPosition))
             {
                 _activePiece.SnapOnTargetPosition(ShowFinishWordIfNeed);
@@ -303,14 +303,14 @@ namespace Assets.Scripts.Pages
             Pieces.Clear();
 
             CurrentWord = _allWords[_indexCurrentWord];
-            List<int> piecesTypes = CurrentWord.Length == 3 ? ThreePiecesTypes : ForePiecesTypes;
-            List<float> placesXPositions = CurrentWord.Length == 3 ? ThreePlacesXPosition : ForePlacesXPosition;
+            List<int> piecesTypes = CurrentWord.Length == 3 ? ThreePiecesTypes : FourPiecesTypes;
+            List<float> placesXPositions = CurrentWord.Length == 3 ? ThreePlacesXPosition : FourPlacesXPosition;
 
             List<Color> localClonePieceColors = new List<Color>(_piecesColors);
             localClonePieceColors.Shuffle();
 
-            List<Vector3> localCloneStartPossitions = new List<Vector3>(_startPossitions);
-            localCloneStartPossitions.Shuffle();
+            List<Vector3> localCloneStartPositions = new List<Vector3>(_startPositions);
+            localCloneStartPositions.Shuffle();
 
             for (int i = 0; i < piecesTypes.Count; i++)
             {
@@ -323,7 +323,7 @@ namespace Assets.Scripts.Pages
                 var pieceComponent = piece.GetComponent<Piece>();
                 Pieces.Add(pieceComponent);
 
-                pieceComponent.Init(type, localClonePieceColors[i], CurrentWord[i], 20 + 5 * i, localCloneStartPossitions[i]);
+                pieceComponent.Init(type, localClonePieceColors[i], CurrentWord[i], 20 + 5 * i, localCloneStartPositions[i]);
                 pieceComponent.AddPlace(PlacesLayout, new Vector2(placesXPositions[i], PlacesYPosition));
             }
 

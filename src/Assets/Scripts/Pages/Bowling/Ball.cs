@@ -112,7 +112,7 @@ namespace Assets.Scripts.Pages.Bowling
                 EasingFunction = new Assets.FenvilorLib.Unity3D.Animations.EasingFunction.QuadraticEase { EasingMode = FenvilorLib.Unity3D.Animations.EasingFunction.EasingMode.EaseOut }
             };
 
-            positionAnimation.Tick += position => ballTransform.localPosition = (Vector3)(Vector2)position;
+            positionAnimation.Tick += position => ballTransform.localPosition = (Vector2)position;
 
             var scaleAnimation = new DoubleAnimation
                 {
@@ -124,7 +124,7 @@ namespace Assets.Scripts.Pages.Bowling
 
             scaleAnimation.Tick += scale => ballTransform.localScale = Vector2.one * (float)scale;
             
-            var descTransformUnderground = new DoubleAnimation
+            var undergroundAnimation = new DoubleAnimation
             {
                 From = target.transform.localPosition.y,
                 To = target.transform.localPosition.y - 120,
@@ -132,7 +132,7 @@ namespace Assets.Scripts.Pages.Bowling
                 BeginTime = -duration
             };
 
-            descTransformUnderground.Tick += y => 
+            undergroundAnimation.Tick += y => 
                 {
                     if (!_isUnderground)
                     {
@@ -150,7 +150,7 @@ namespace Assets.Scripts.Pages.Bowling
 
             this._moveAnimation.Children.Add(scaleAnimation);
             this._moveAnimation.Children.Add(positionAnimation);
-            this._moveAnimation.Children.Add(descTransformUnderground);
+            this._moveAnimation.Children.Add(undergroundAnimation);
 
             this._moveAnimation.Completed += (sender, args) =>
                 {

@@ -91,20 +91,20 @@ namespace Assets.Scripts.Pages.Bowling
 
             float localStartAngle = cardTransform.localEulerAngles.z;
 
-            var gorizontalAnimation = new DoubleAnimation
+            var rotationAnimation = new DoubleAnimation
                 {
                     Duration = duration,
                     From = localStartAngle,
                     To = 1000
                 };
 
-            gorizontalAnimation.Tick += angle =>
+            rotationAnimation.Tick += angle =>
             {
                 cardTransform.localEulerAngles = new Vector3(0, 0, (float)angle);
             };
 
             _cardAnimation.Children.Add(positionAnimation);
-            _cardAnimation.Children.Add(gorizontalAnimation);
+            _cardAnimation.Children.Add(rotationAnimation);
 
             this._cardAnimation.Completed += (sender, args) =>
                 {

@@ -33,19 +33,19 @@ namespace Assets.Scripts.Pages.BuildBlocks
                 Destroy(_setAnimation);
             }
             _setAnimation = gameObject.AddComponent<Storyboard>();
-            var cubeAnimation = new DoubleAnimation
+            var positionAnimation = new DoubleAnimation
             {
                 Duration = TimeSpan.FromMilliseconds(1000),
                 From = setTransform.localPosition.x,
                 To = targetXPosition
             };
-            cubeAnimation.Tick += o =>
+            positionAnimation.Tick += o =>
             {
                 var currentPosition = setTransform.localPosition;
                 currentPosition.x = (float)o;
                 setTransform.localPosition = currentPosition;
             };
-            _setAnimation.Children.Add(cubeAnimation);
+            _setAnimation.Children.Add(positionAnimation);
             _setAnimation.Completed += (sender, args) =>
             {
                 if (callback != null)

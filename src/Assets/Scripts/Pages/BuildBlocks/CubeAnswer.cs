@@ -49,8 +49,8 @@ namespace Assets.Scripts.Pages.BuildBlocks {
             Letter = letter;
             Name = string.Format(nameFormat, letter, sufix);
             
-            var prefabPath = folderForegrounds + Name;
-            var texture = ResourcesWrapper.Load(prefabPath, TextureFormat.RGBA32, FilterMode.Bilinear) as Texture2D;
+            var texturePath = folderForegrounds + Name;
+            var texture = ResourcesWrapper.Load(texturePath, TextureFormat.RGBA32, FilterMode.Bilinear) as Texture2D;
             View.mainTexture = texture;
 
             if (!LoadedTexturesPool.Contains(texture)) {
@@ -80,8 +80,8 @@ namespace Assets.Scripts.Pages.BuildBlocks {
                 From = _localTransform.eulerAngles,
                 To = new Vector2(360, 360)
             };
-            animRotation.Tick += delegate(object position) {
-                _localTransform.eulerAngles = (Vector2)position;
+            animRotation.Tick += delegate(object rotation) {
+                _localTransform.eulerAngles = (Vector2)rotation;
             };
             
             _answerAnimation.Children.Add(animPosition);

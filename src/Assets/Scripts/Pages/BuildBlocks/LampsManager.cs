@@ -10,7 +10,7 @@ namespace Assets.Scripts.Pages.BuildBlocks {
         private DispatcherTimer _lampAnimation;
 
         public void OnLamps(bool showAnimation, Action callback) {
-            var lampsAnimation = new List<UISprite>();
+            var lampsToAnimate = new List<UISprite>();
             for (var i = 0; i < Lamps.Count; i++) {
                 var lamp = Lamps[i];
                 var stateOn = i <= Application.AppOptions.BuildBlocks_LastUnlockedLetter - 1;
@@ -18,12 +18,12 @@ namespace Assets.Scripts.Pages.BuildBlocks {
                 OffOnLamp(lamp, stateOn);
 
                 if (!lampState && stateOn) {
-                    lampsAnimation.Add(lamp);
+                    lampsToAnimate.Add(lamp);
                 }
             }
 
             if (showAnimation) {
-                AnimateLamps(lampsAnimation, callback);
+                AnimateLamps(lampsToAnimate, callback);
             } else if (callback != null) {
                 callback();
             }

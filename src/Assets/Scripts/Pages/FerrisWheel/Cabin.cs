@@ -86,7 +86,7 @@ namespace Assets.Scripts.Pages.FerrisWheel
             scaleAnimation.Tick += s =>
             {
 	            var scale = (float) s;
-				Letter.transform.parent.transform.localScale = Vector2.one*scale;
+				Letter.transform.parent.localScale = Vector2.one*scale;
             };
 
 			var colorAnimation = new Vector4Animation

@@ -31,13 +31,9 @@ namespace Assets.Scripts.Pages.FerrisWheel
 
 			_animation = gameObject.AddComponent<Storyboard>();
 			
-			float startAngle;
-			float finalAngle;
-			float delta;
-
-			startAngle = transform.localEulerAngles.z;
-			delta = (60 * countCabins) - (startAngle%60 > 59 ? 0 : startAngle % 60);
-			finalAngle = startAngle + delta;
+			var startAngle = transform.localEulerAngles.z;
+			var delta = (60 * countCabins) - (startAngle%60 > 59 ? 0 : startAngle % 60);
+			var finalAngle = startAngle + delta;
 
 			Debug.Log("startAngle:" + startAngle + " finalAngle:" + finalAngle + " delta:" + delta);
 			

@@ -113,14 +113,14 @@ namespace Assets.Scripts.Pages
                     return;
                 }
 
-                var downDucksCount = DuckSet.Ducks.Count(d => !d.IsDown && IsCorrectLetter(d));
+                var upCorrectDucksCount = DuckSet.Ducks.Count(d => !d.IsDown && IsCorrectLetter(d));
                 
                 duckNearly.FallAnimation(() => GameDisplay.UpdateDisplay(TimeSpan.FromSeconds(0.75), true, () =>
                 {
                     AnimateUpdateProgressBar(null, TimeSpan.FromSeconds(0.5));
                 }));
 
-                if (downDucksCount == 1) //last correct
+                if (upCorrectDucksCount == 1) //last correct
                 {
                     WaterGun.FireAnimation(() => DuckSet.AddDucks(GenerateLetters(), null));
                 }
@@ -148,9 +148,9 @@ namespace Assets.Scripts.Pages
             }
         }
 
-        private bool IsCorrectLetter(Assets.Scripts.Pages.IdentifyVowel.Duck duckNearly)
+        private bool IsCorrectLetter(Assets.Scripts.Pages.IdentifyVowel.Duck duck)
         {
-            return _correctLetters.Contains(duckNearly.Letter[0]);
+            return _correctLetters.Contains(duck.Letter[0]);
         }
 
         private void MoveGunToDuck(Action callback)
@@ -181,13 +181,13 @@ namespace Assets.Scripts.Pages
         public override void OnNavigatedToCompleted()
         {
             base.OnNavigatedToCompleted();
-            Action a = () => Application.AppMediaPlayer.PlaySoundsLine("IdentifyVowel/Ducks_1a", "IdentifyVowel/Ducks_1b");
+            Action onDucksAdded = () => Application.AppMediaPlayer.PlaySoundsLine("IdentifyVowel/Ducks_1a", "IdentifyVowel/Ducks_1b");
             if (!Application.AppOptions.IdentifyVowelIntroShowed)
             {
-                a += ShowIntro;
+                onDucksAdded += ShowIntro;
                 Application.AppOptions.IdentifyVowelIntroShowed = true;
             }
-            DuckSet.AddDucks(GenerateLetters(), a);
+            DuckSet.AddDucks(GenerateLetters(), onDucksAdded);
             InitSoundHint();
         }
 

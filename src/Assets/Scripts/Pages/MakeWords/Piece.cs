@@ -223,8 +223,8 @@ namespace Assets.Scripts.Pages.MakeWords
             {
                 transform.position = (Vector3)value;
                 var delta = transform.position - (Vector3)_initPosition;
-                var locaDelta = transform.InverseTransformVector(delta);
-                Rope.height = (int)Math.Abs(locaDelta.y);
+                var localDelta = transform.InverseTransformVector(delta);
+                Rope.height = (int)Math.Abs(localDelta.y);
             };
 
             var storyboard = gameObject.AddComponent<Storyboard>();

@@ -6,7 +6,7 @@ namespace Assets.Scripts.Pages.MakeWords
     {
         public static List<string> GetWords()
         {
-            List<string> result = new List<string>
+            return new List<string>
             {
                 "ant",
                 "bat",
@@ -45,7 +45,6 @@ namespace Assets.Scripts.Pages.MakeWords
                 "plum",
                 "sand"
             };
-            return result;
         }
     }
 }
