@@ -285,12 +285,6 @@ namespace Assets.Scripts.Pages
 		{
 			decoration.transform.parent = _currentPlatform.transform;
 
-			var newAttachedDecoration = new DecorationModel(decoration.Model.Id,
-																				decoration.transform.localPosition,
-																				RewardsDataManager.Instance.GetNextDepth(),
-																				RewardsDataManager.Instance.DemoActivityId
-																				);
-
 			RewardsDataManager.Instance.AttachDecoration(decoration.Model.Id, decoration.transform.localPosition);
 			NewAttachedDecoration(decoration.Model);
 			Destroy(decoration.gameObject);
@@ -443,8 +437,8 @@ namespace Assets.Scripts.Pages
 		private void ShowDecorationHintHand(DecorationItem tutorialDecoration)
 		{
 			_tutorialDecoration = tutorialDecoration;
-			Vector3 decorationPosition = _currentPlatform.transform.position;
-			Vector3 lineDirection = decorationPosition - _tutorialDecoration.transform.position;
+			Vector3 platformPosition = _currentPlatform.transform.position;
+			Vector3 lineDirection = platformPosition - _tutorialDecoration.transform.position;
 			Vector3 targetPointOfDecor = _tutorialDecoration.transform.position + (lineDirection) * 0.65f;
 			_tutorialDecoration.SetDepthForDrag();
 

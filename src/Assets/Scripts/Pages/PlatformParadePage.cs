@@ -17,7 +17,7 @@ namespace Assets.Scripts.Pages
         public ParticleSystem[] Fireworks;
 
         private Rewards.RewardModel _currentPlatform;
-        private Storyboard _movingPlatfromStoryboard;
+        private Storyboard _movingPlatformStoryboard;
         private UIAtlas _atlas;
         private Texture2D _platformTexture;
         private Texture2D _decorTexture;
@@ -56,7 +56,7 @@ namespace Assets.Scripts.Pages
 
         public override void OnNavigatedFrom()
         {
-            Destroy(_movingPlatfromStoryboard);
+            Destroy(_movingPlatformStoryboard);
             StopAllFireworks();
             ClearAllFireworks();
 
@@ -122,10 +122,10 @@ namespace Assets.Scripts.Pages
                 PlatformWidget.transform.position = new Vector3((float)value, PlatformWidget.transform.position.y);
             };
 
-            _movingPlatfromStoryboard = gameObject.AddComponent<Storyboard>();
-            _movingPlatfromStoryboard.Children.Add(movingParade);
-            _movingPlatfromStoryboard.Completed += (sender, args) => {StartCoroutine(StopKids()); ShowFireworks();};
-            _movingPlatfromStoryboard.Begin();
+            _movingPlatformStoryboard = gameObject.AddComponent<Storyboard>();
+            _movingPlatformStoryboard.Children.Add(movingParade);
+            _movingPlatformStoryboard.Completed += (sender, args) => {StartCoroutine(StopKids()); ShowFireworks();};
+            _movingPlatformStoryboard.Begin();
 
             PlatformWidget.gameObject.SetActive(true);
             KidsAnimator.SetBool("GoToMarch",true);

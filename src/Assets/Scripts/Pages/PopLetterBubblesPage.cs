@@ -39,7 +39,7 @@ namespace Assets.Scripts.Pages
         private readonly Random _random = new Random();
         private bool _isFirstTask = true;
         private char _maxChar;
-        private DispatcherTimer _gameRunerTimer;
+        private DispatcherTimer _gameRunnerTimer;
         private INativePlugin _nativePlugin;
         #endregion
 
@@ -144,17 +144,17 @@ namespace Assets.Scripts.Pages
             {
                 _allLetters.Add((char)i);
             }
-            if (_gameRunerTimer != null) Destroy(_gameRunerTimer);
-            _gameRunerTimer = gameObject.AddComponent<DispatcherTimer>();
-            _gameRunerTimer.IsLooped = false;
-            _gameRunerTimer.Interval = TimeSpan.FromSeconds(7);
-            _gameRunerTimer.Tick += (sender, args) =>
+            if (_gameRunnerTimer != null) Destroy(_gameRunnerTimer);
+            _gameRunnerTimer = gameObject.AddComponent<DispatcherTimer>();
+            _gameRunnerTimer.IsLooped = false;
+            _gameRunnerTimer.Interval = TimeSpan.FromSeconds(7);
+            _gameRunnerTimer.Tick += (sender, args) =>
                 {
                     Application.AppMediaPlayer.PlaySoundEffect(BottleDrainSoundFile, false, true, 0.6f);
                     StartRound();
                     Bottle.OnTimeFinished = RoundFinished;
                 };
-            _gameRunerTimer.Begin();
+            _gameRunnerTimer.Begin();
 
             _colorNumbers = InitColors();
             ColorIndex = 0;

@@ -152,8 +152,8 @@ namespace Assets.Scripts
 
         private RewardModel GetPlatformWithId(string requestedId)
         {
-            var taxtAsset = Resources.Load<TextAsset>(RewardsDataFilename);
-            var parsedJson = JSONArray.Parse(taxtAsset.text);
+            var textAsset = Resources.Load<TextAsset>(RewardsDataFilename);
+            var parsedJson = JSONArray.Parse(textAsset.text);
 
             var platform = parsedJson.First(p => p.Obj["id"].Str == requestedId);
             var points = platform.Obj["attachingArea"].Array.Select(el => new Vector2((float)el.Array[0].Number, (float)el.Array[1].Number)).ToList();
@@ -219,10 +219,10 @@ namespace Assets.Scripts
             {
                 var el = new JSONObject
                 {
-                    {"id", (JSONValue) decorationData.Id},
-                    {"attachedPosition", (JSONValue) new JSONArray {(JSONValue) decorationData.Position.x, (JSONValue) decorationData.Position.y}},
-                    {"depth", (JSONValue) decorationData.Depth},
-                    {"activityId", (JSONValue) decorationData.ActivityId}
+                    {"id", decorationData.Id},
+                    {"attachedPosition", new JSONArray {decorationData.Position.x, decorationData.Position.y}},
+                    {"depth", decorationData.Depth},
+                    {"activityId", decorationData.ActivityId}
                 };
                 storedDecorations.Add(el);
             }

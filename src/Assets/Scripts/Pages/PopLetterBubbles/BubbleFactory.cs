@@ -135,18 +135,18 @@ namespace Assets.Scripts.Pages.PopLetterBubbles
             _factoryTimer.Stop();
             if (!FactoryRun) return;
             var letter = PopLetterBubblesPage.CurrentLetter;
-            char answerLatter;
+            char answerLetter;
             if (_random.Next(10) < correctRateDEBUG)
-                answerLatter = letter;
+                answerLetter = letter;
             else
             {
                 var incorrect = new List<char>(_incorrectAnswers);
                 if (incorrect.Contains(letter))
                     incorrect.Remove(letter);
 
-                answerLatter = incorrect[_random.Next(incorrect.Count)];
+                answerLetter = incorrect[_random.Next(incorrect.Count)];
             }
-            CreateBubble(answerLatter);
+            CreateBubble(answerLetter);
             var ms = MinTimeCretaBubble + _random.Next(MaxTimeCretaBubble - MinTimeCretaBubble);
             _factoryTimer.Interval = TimeSpan.FromMilliseconds(ms);
             _factoryTimer.Begin();
@@ -200,13 +200,13 @@ namespace Assets.Scripts.Pages.PopLetterBubbles
 
         private Bubble CreateBubble(string bubbleName)
         {
-            var newBubbleLaoyt = Instantiate(BubblePrefab) as GameObject;
-            newBubbleLaoyt.name = bubbleName;
-            newBubbleLaoyt.transform.parent = BubblesLayout.transform;
-            newBubbleLaoyt.transform.localScale = Vector3.one;
-            newBubbleLaoyt.transform.localScale = BubbleSize * Vector3.one;
+            var newBubbleLayout = Instantiate(BubblePrefab) as GameObject;
+            newBubbleLayout.name = bubbleName;
+            newBubbleLayout.transform.parent = BubblesLayout.transform;
+            newBubbleLayout.transform.localScale = Vector3.one;
+            newBubbleLayout.transform.localScale = BubbleSize * Vector3.one;
 
-            var bubble = newBubbleLaoyt.GetComponent<Bubble>();
+            var bubble = newBubbleLayout.GetComponent<Bubble>();
             return bubble;
         }
     }

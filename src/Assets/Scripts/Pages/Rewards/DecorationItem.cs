@@ -57,7 +57,7 @@ namespace Assets.Scripts.Pages.Rewards
             _sprite.width = (int)(_sprite.width / GraphicCoefficient.GetCoefficient());
             _sprite.height = (int)(_sprite.height /GraphicCoefficient.GetCoefficient());
 
-            transform.localPosition = (Vector3)model.Position;
+            transform.localPosition = model.Position;
             _initialPosition = model.Position;
             transform.localScale = scale * Vector3.one;
         }
@@ -124,11 +124,11 @@ namespace Assets.Scripts.Pages.Rewards
 
                                             };
 
-            Storyboard storyboardReleaseFromCamera = gameObject.AddComponent<Storyboard>();
-            storyboardReleaseFromCamera.Children.Add(animateToPlace);
+            Storyboard storyboard = gameObject.AddComponent<Storyboard>();
+            storyboard.Children.Add(animateToPlace);
 
-            storyboardReleaseFromCamera.Begin();
-            storyboardReleaseFromCamera.Completed += (sender, args) =>
+            storyboard.Begin();
+            storyboard.Completed += (sender, args) =>
                 {
                     SetDepth(_usualDepth);
                 };

@@ -49,14 +49,14 @@ namespace Assets.Scripts.Pages.Rewards
 
         public void ReattachDecoration(DecorationModel model, Vector2 position, int depth)
         {
-            var insertModel = AttachedDecorations.Find(el => el.Id == model.Id);
-            if (insertModel == null)
+            var attachedModel = AttachedDecorations.Find(el => el.Id == model.Id);
+            if (attachedModel == null)
             {
                 Debug.LogError("RewardModel: Can't find decoration for reattach");
                 return;
             }
-            insertModel.Position = position;
-            insertModel.Depth = depth;
+            attachedModel.Position = position;
+            attachedModel.Depth = depth;
         }
 
         public bool IsDecorationAttached(string id)

@@ -101,11 +101,11 @@ public class Mole : MonoBehaviour
 
     	_upDownAnimation = gameObject.AddComponent<Storyboard>();
 
-    	var from = transform.localPosition.x;
+    	var x = transform.localPosition.x;
     	var fromY = transform.localPosition.y;
 
     	var animation = new DoubleAnimation { From = fromY, To = targetY, Duration = TimeSpan.FromMilliseconds(500) };
-    	animation.Tick += y => transform.localPosition = new Vector2(from, (float) y);
+    	animation.Tick += y => transform.localPosition = new Vector2(x, (float) y);
 
     	_upDownAnimation.Children.Add(animation);
 
@@ -121,10 +121,10 @@ public class Mole : MonoBehaviour
      public bool IsPressed(IEnumerable<Vector3> worldPositions)
      {
     	var bounds = BoxCollider.bounds;
-    	var worlds = worldPositions.ToList();
+    	var positions = worldPositions.ToList();
 
-	    for (int i = 0; i < worlds.Count; i++)
-		    if (bounds.Contains(worlds[i]))
+	    for (int i = 0; i < positions.Count; i++)
+		    if (bounds.Contains(positions[i]))
 			    return true;
 
 	    return false;

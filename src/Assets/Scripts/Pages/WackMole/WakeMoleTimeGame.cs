@@ -56,25 +56,25 @@ public class WakeMoleTimeGame : WackMoleGameBase
     	PrefixLabel.text = string.Empty;
     	MiddleLabel.text = _displayCounter.ToString();
     	SuffixLabel.text = string.Empty;
-    	var word1Sound = "";
+    	var openingSound = "";
 
     	if (_isFirstTime)
     	{
     		_isFirstTime = false;
-    		word1Sound = "WackMole/wam_1";
+    		openingSound = "WackMole/wam_1";
     	}
 
     	else
     	{
-    		word1Sound = "WackMole/wam_2";
+    		openingSound = "WackMole/wam_2";
     	}
 
-    	var word2Sound = "WackMole/letter_" + _correctLetter;
+    	var letterSound = "WackMole/letter_" + _correctLetter;
                Application.AppMediaPlayer.PlaySoundsLine(new[]
     	{
-    		word1Sound,
+    		openingSound,
     		"WackMole/wam_3",
-    		word2Sound,
+    		letterSound,
     		"WackMole/wam_5",
     		"WackMole/wam_6"
     	});

@@ -48,12 +48,12 @@ namespace Assets.Scripts.Pages.Rewards.SelectPlatformMenu
             {
                 UIEventListener.Get(platformButton.gameObject).onClick += go =>
                 {
-                    var selectPlatfromButton = go.GetComponent<SelectPlatfromButton>();
-                    if (selectPlatfromButton == null)
+                    var selectPlatformButton = go.GetComponent<SelectPlatfromButton>();
+                    if (selectPlatformButton == null)
                         return;
 
-                    _pressedPlatformId = selectPlatfromButton.PlatfromId;
-                    TuneButtons(selectPlatfromButton);
+                    _pressedPlatformId = selectPlatformButton.PlatformId;
+                    TuneButtons(selectPlatformButton);
                     DoneButton.gameObject.SetActive(true);
                     _repeatHintHand.Start();
                     HintHandDoneButton.Stop();
@@ -90,18 +90,18 @@ namespace Assets.Scripts.Pages.Rewards.SelectPlatformMenu
 
         private void TuneButtons(SelectPlatfromButton toHighlight)
         {
-            foreach (var platTurboButton in _platformButtons)
+            foreach (var platformButton in _platformButtons)
             {
-                if (toHighlight == platTurboButton)
-                    platTurboButton.SetHighlighted();
+                if (toHighlight == platformButton)
+                    platformButton.SetHighlighted();
                 else
-                    platTurboButton.SetNormal();
+                    platformButton.SetNormal();
             }
         }
 
         public void Show()
         {
-            DisablePlatfromButtons();
+            DisablePlatformButtons();
             gameObject.SetActive(true);
             DoneButton.gameObject.SetActive(false);
             Background.color = new Color(Background.color.r, Background.color.g, Background.color.b, 1);
@@ -115,19 +115,19 @@ namespace Assets.Scripts.Pages.Rewards.SelectPlatformMenu
             Application.AppMediaPlayer.DeferredSoundPlay(_introVoiceName, 500, true, EnablePlatformButtons);
         }
 
-        private void DisablePlatfromButtons()
+        private void DisablePlatformButtons()
         {
-            foreach (var platfromButton in _platformButtons)
+            foreach (var platformButton in _platformButtons)
             {
-                platfromButton.MakeDisable();
+                platformButton.MakeDisable();
             }
         }
 
         private void EnablePlatformButtons()
         {
-            foreach (var platfromButton in _platformButtons)
+            foreach (var platformButton in _platformButtons)
             {
-                platfromButton.MakeEnable();
+                platformButton.MakeEnable();
             }
         }
 

@@ -9,7 +9,7 @@ namespace Assets.Scripts.Pages.Rewards.SelectPlatformMenu
         [SerializeField]
         private GameObject _highlightSprite;
 
-        public string PlatfromId { get { return _platformId; } }
+        public string PlatformId { get { return _platformId; } }
 
         public void SetHighlighted()
         {
