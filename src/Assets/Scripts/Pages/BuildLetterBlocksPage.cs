@@ -311,7 +311,7 @@ namespace Assets.Scripts.Pages
             base.Awake();
 
             this._allLetters = new List<string>();
-            for (var i = 97; i <= 122; i++)
+            for (int i = 'a'; i <= 'z'; i++)
             {
                 this._allLetters.Add(((char)i).ToString());
             }

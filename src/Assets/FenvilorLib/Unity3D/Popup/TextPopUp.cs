@@ -22,7 +22,7 @@ namespace Assets.FenvilorLib.Unity3D.Popup
 	  public UIPanel HeaderPanel;
 
 		public GameObject CrossCancel;
-		public Boolean CrossCancelVisible { set { CrossCancel.gameObject.SetActive(value); } }
+		public Boolean CrossCancelVisible { set { CrossCancel.SetActive(value); } }
 
 		private float _titleFontSize = 20;
 		public float TitleFontSize

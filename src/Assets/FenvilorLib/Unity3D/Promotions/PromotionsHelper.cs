@@ -106,11 +106,11 @@ namespace Assets.FenvilorLib.Unity3D.Promotions
 
 			foreach (var shortName in shortNames)
 			{
-				var w = allApps.FirstOrDefault(a => a.ShortName == shortName);
-				if (w == null || !w.StoreDatas.ContainsKey(buildName)) 
+				var app = allApps.FirstOrDefault(a => a.ShortName == shortName);
+				if (app == null || !app.StoreDatas.ContainsKey(buildName)) 
 					continue;
 
-				result.Add(shortName, w.StoreDatas[buildName].Id);
+				result.Add(shortName, app.StoreDatas[buildName].Id);
 			}
 
 			return result;

@@ -61,7 +61,7 @@ namespace Assets.Scripts.Pages
         {
             base.Start();
 
-            for (var i = 97; i <= 122; i++)
+            for (int i = 'a'; i <= 'z'; i++)
             {
                 if(_correctLetters.Contains((char)i)) continue;
                 _incorrectLetters.Add((char)i);
