@@ -916,8 +916,6 @@ namespace Assets.Scripts.Pages
                         curentSound += "_US";
                     }
 
-                    _lastSoundedItem = visibleFace.Name;
-
                     Application.AppMediaPlayer.PlaySound(curentSound, true);
                 }
             }

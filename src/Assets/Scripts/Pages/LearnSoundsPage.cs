@@ -439,7 +439,6 @@ namespace Assets.Scripts.Pages
 				{
 					soundName = soundName + "_US";
 				}
-                _lastSoundedItem = visibleFace.Name;
                 
                 Application.AppMediaPlayer.PlaySound(soundName);
                 return Application.AppMediaPlayer.GetSoundDuration(soundName);
